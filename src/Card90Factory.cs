@@ -1,0 +1,120 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+using UnityEngine;
+
+public class Card90Factory {
+
+    static public Card90[] GenerateCardsNOrepitedNumbers(int ncards) {
+
+        // Row-major buffer with 9 columns and 3 rows per card; -1 marks a cell still to fill.
+        int[] cell_numbers = new int[27 * ncards];
+	
+		// -1 for not yet filled
+		for (int i = 0; i< 9; i++) {
+            for (int j=0; j< 3*ncards; j++) {
+				cell_numbers[j*9+i] = -1;
+			}
+		}
+
+		// generate columns
+
+        // list containing possible numbers for each column
+		List<List<int>> keys = new List<List<int>>();
+        
+        // first column goes from 1 to 9
+        // each next column goes 10 units up. Last column goes from 80 to 90
+		for (int i = 0; i< 9; i++) {
+            List<int> possibleKeys = new List<int>();
+            if (i != 0) {
+                possibleKeys.Add(i*10);
+            }
+			for(int j = i*10+1; j < (i+1)*10; j++) {
+				possibleKeys.Add(j);
+			}
+            if (i == 8) {
+                possibleKeys.Add(90);
+            }
+            
+            keys.Add(possibleKeys);
+        }
+        
+        // mark empty cells (0), every row gets 4 empty cells
+
+        // auxiliar list to store number of empty cells by row
+        int[] col_nonempty = new int[3 * ncards];
+
+        // with 4 cards, first spread a fixed number of empty cells over each column
+        if (ncards == 4) {
+            // 17 blanks per column, with 36 in total over 12 rows, so each row gets 4 blanks up
+            // front and every column stays within its pool of 10 or 11.
+            IList<int> num_nonempty_in_column = new List<int>() { 3, 2, 2, 2, 2, 2, 2, 2, 1 };
+            // for each column
+            for (int i = 0; i < 9; i++) {
+                // set empty cells in random rows
+                for (int j = 0; j < num_nonempty_in_column[i]; j++) {
+                    int row = UnityEngine.Random.Range(0, 3 * ncards);
+                    // Wants a row with fewer than 4 blanks and a cell not already blanked.
+                    while (col_nonempty[row] == 4 || cell_numbers[row*9+i] == 0) {
+                        row = UnityEngine.Random.Range(0, 3 * ncards);
+                    };
+                    cell_numbers[row * 9 + i] = 0;
+                    col_nonempty[row]++;
+                }
+            }
+        }
+
+        // set random cells of each row to 0 until
+        // the row has 4 empty cells
+        for (int row = 0; row < 3*ncards; row++) {
+            // Tops every row up to 4 blanks; for other card counts this pass places every blank.
+            while (col_nonempty[row] != 4) {
+
+                int col = UnityEngine.Random.Range(0, 9);
+                while (cell_numbers[row*9+col] == 0) {
+                    col = UnityEngine.Random.Range(0, 9);
+                }
+
+                cell_numbers[row*9+col] = 0;
+                col_nonempty[row]++; // row has one more empty cell
+            }
+        }
+
+
+        // fill the rest of cells with random values
+        // if the cell is empty, just skip it
+        for(int i=0; i<9; i++) {
+
+			List<int> possibleKeys = keys[i];
+
+			for (int j=0; j< 3*ncards; j++) {
+                if (cell_numbers[j * 9 + i] == -1) {
+                    // Numbers drawn here leave the column pool, so no card repeats a number; a
+                    // pool that runs out makes Random.Range(0,0) return 0 and the indexing throw.
+                    int next_key = possibleKeys[UnityEngine.Random.Range(0, possibleKeys.Count)];
+                    possibleKeys.Remove(next_key);
+                    cell_numbers[j * 9 + i] = next_key;
+                }
+			}
+        }
+
+        Card90[] cards = new Card90[ncards];
+
+		for (int i=0; i<ncards; i++) {
+			int[] aux = new int[27];
+	
+			for (int r=0; r<9; r++) {
+				for (int c=0; c<3; c++) {
+					// Changes the row-major buffer to the column-major layout Card90 expects,
+					// index col*3+row.
+					aux[r*3+c] = cell_numbers[i*9*3+c*9+r];
+				}
+			}
+
+			cards[i] = new Card90(aux);
+		}
+
+		return cards;
+    }
+}
