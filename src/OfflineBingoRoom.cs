@@ -59,7 +59,7 @@ public abstract class OfflineBingoRoom<T> : BingoRoom<T> where T : MonoBehaviour
 
     public override void NewLevel(int newlevel)
     {
-        base.NewLevel(level);
+        base.NewLevel(newlevel);
 
         Debug.Log("NewLevel " + newlevel);
 

@@ -406,7 +406,7 @@ public class SoundController : MonoBehaviour
 
         // For these two types, a set of exactly 75 clips plays the number's own clip, so number
         // must be 1..75. Any other set plays a letter clip followed by the number clip.
-        if( m_BingoType == BingoType._90Ball || m_BingoType == BingoType.BingoFast60 )
+        if( m_BingoType == BingoType.Bingo75 || m_BingoType == BingoType.BingoFast60 )
         {
             if( m_bingoSounds.m_Bingo75NumbersCallOuts.Length == 75 )
             {

@@ -1,0 +1,8 @@
+/// <summary>
+/// The look a build is made with.
+/// </summary>
+public enum BingoSkin
+{
+	LuaBingo,
+	ZodiacBingo
+}

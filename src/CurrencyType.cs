@@ -1,0 +1,7 @@
+public enum CurrencyType
+{
+	Coins,
+	Tickets,
+	Energy,
+	Keys
+}

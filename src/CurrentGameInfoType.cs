@@ -1,0 +1,7 @@
+public enum CurrentGameInfoType
+{
+	PlayersCards,
+	SecondsLeft,
+	BallsLeft,
+	BallsLeftJackpot
+}

@@ -1,0 +1,8 @@
+public enum NotificationType
+{
+	NewLevel,
+	UnlockedFriend,
+	UnlockedRoom,
+	ChestRewardItem,
+	ChestRewardCoins
+}

@@ -1,0 +1,28 @@
+// Stand-in for I2 Localization's LocalizationManager: English only, terms read from Resources/I2/Terms.json ({ "term": "text" }).
+using System.Collections.Generic;
+using System.Text.Json;
+using UnityEngine;
+
+namespace I2.Loc
+{
+	public static class LocalizationManager
+	{
+		static Dictionary<string, string> terms;
+
+		public static string CurrentLanguageCode { get; set; } = "en";
+		public static string CurrentRegionCode { get; set; } = "";
+
+		// A term missing from the file comes back as the term itself, so the gap shows on screen and in the log.
+		public static string GetTermTranslation(string Term)
+		{
+			if (terms == null)
+			{
+				TextAsset file = Resources.Load<TextAsset>("I2/Terms");
+				terms = file == null ? new Dictionary<string, string>() : JsonSerializer.Deserialize<Dictionary<string, string>>(file.text);
+			}
+			if (Term != null && terms.TryGetValue(Term, out string text)) return text;
+			Debug.LogWarning("Localization: missing term '" + Term + "'");
+			return Term;
+		}
+	}
+}
