@@ -6,7 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -72,6 +71,7 @@ public class Commands
 			while (e is TargetInvocationException && e.InnerException != null)
 				e = e.InnerException;
 			output.WriteLine("error: " + e.Message);
+			Console.Error.WriteLine(e);
 		}
 		return true;
 	}
@@ -123,7 +123,7 @@ public class Commands
 		return "\"" + s.Replace("\n", "\\n") + "\"";
 	}
 
-	// call Type[i].Method args… (or Type[i].field.Method args… on a nested object)
+	// call Type[i].Method args… (or Type[i].field.Method args… on a nested object; static methods too)
 	void Call(string target, List<string> args)
 	{
 		List<string> path = Path(target, out Type type, out int index);
@@ -136,8 +136,8 @@ public class Commands
 		object obj = null;
 		if (path.Count > 0 || methods.Any(m => !m.IsStatic))
 		{
-			obj = Walk(Find(type, index), path, path.Count);
-			methods = Methods(obj.GetType(), name, args.Count);
+			obj = Walk(type, Start(type, index, path), path, path.Count);
+			methods = Methods(obj?.GetType() ?? type, name, args.Count);
 		}
 		if (methods.Count == 0)
 			throw new MissingMethodException("no public method " + name + " with " + args.Count + " argument(s)");
@@ -169,29 +169,24 @@ public class Commands
 			.Where(m => m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length == count).ToList();
 	}
 
-	// set Type[i].member.path value
+	// set Type[i].member.path value (a static member too, e.g. PlayerController.online)
 	void Set(string target, string value)
 	{
 		List<string> path = Path(target, out Type type, out int index);
 		if (path.Count == 0)
 			throw new ArgumentException("no member named in '" + target + "'");
-		object obj = Walk(Find(type, index), path, path.Count - 1);
-		string last = Member(path[path.Count - 1], out int item);
-		Type owner = obj.GetType();
-		FieldInfo field = FieldOf(owner, last);
-		PropertyInfo property = field == null ? owner.GetProperty(last, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) : null;
-		if (field == null && property == null)
-			throw new MissingMemberException(owner.Name + " has no member " + last);
+		object obj = Walk(type, Start(type, index, path), path, path.Count - 1);
+		MemberInfo member = MemberOf(obj?.GetType() ?? type, Member(path[path.Count - 1], out int item));
 		if (item >= 0)
 		{
-			IList list = (IList)(field != null ? field.GetValue(obj) : property.GetValue(obj));
+			IList list = (IList)Get(member, obj);
 			Type element = list.GetType().IsArray ? list.GetType().GetElementType() : list.GetType().GetGenericArguments()[0];
 			list[item] = Convert(value, element);
 		}
-		else if (field != null)
+		else if (member is FieldInfo field)
 			field.SetValue(obj, Convert(value, field.FieldType));
 		else
-			property.SetValue(obj, Convert(value, property.PropertyType));
+			((PropertyInfo)member).SetValue(obj, Convert(value, ((PropertyInfo)member).PropertyType));
 	}
 
 	// "Type[i].a.b[2].c" → the type, i, and the member path.
@@ -225,9 +220,15 @@ public class Commands
 		}
 	}
 
-	// The index-th active component of that type, in the order of the scene's objects.
-	static Component Find(Type type, int index)
+	// Where a member path starts: the index-th active component, or nothing when it begins with a static member.
+	static object Start(Type type, int index, List<string> path)
 	{
+		if (path.Count > 0)
+		{
+			MemberInfo first = MemberOf(type, Member(path[0], out int _), false);
+			if ((first as FieldInfo)?.IsStatic == true || (first as PropertyInfo)?.GetMethod?.IsStatic == true)
+				return null;
+		}
 		if (!typeof(Component).IsAssignableFrom(type))
 			throw new ArgumentException(type.Name + " is not a component");
 		List<Component> found = EngineHost.AllGameObjects()
@@ -240,17 +241,11 @@ public class Commands
 	}
 
 	// Follows the first count members of path (fields or properties, "name[k]" for an array or list item).
-	static object Walk(object obj, List<string> path, int count)
+	static object Walk(Type type, object obj, List<string> path, int count)
 	{
 		for (int i = 0; i < count; i++)
 		{
-			string name = Member(path[i], out int item);
-			Type owner = obj.GetType();
-			FieldInfo field = FieldOf(owner, name);
-			PropertyInfo property = field == null ? owner.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) : null;
-			if (field == null && property == null)
-				throw new MissingMemberException(owner.Name + " has no member " + name);
-			obj = field != null ? field.GetValue(obj) : property.GetValue(obj);
+			obj = Get(MemberOf(obj?.GetType() ?? type, Member(path[i], out int item)), obj);
 			if (item >= 0)
 				obj = ((IList)obj)[item];
 			if (obj == null || (obj is UnityEngine.Object u && u == null))
@@ -259,14 +254,23 @@ public class Commands
 		return obj;
 	}
 
-	static FieldInfo FieldOf(Type type, string name)
+	static object Get(MemberInfo member, object obj)
 	{
-		for (; type != null; type = type.BaseType)
+		return member is FieldInfo f ? f.GetValue(obj) : ((PropertyInfo)member).GetValue(obj);
+	}
+
+	// A field or property of that name, public or not, instance or static, declared by the type or a base.
+	static MemberInfo MemberOf(Type type, string name, bool required = true)
+	{
+		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		for (Type t = type; t != null; t = t.BaseType)
 		{
-			FieldInfo f = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null)
-				return f;
+			MemberInfo member = (MemberInfo)t.GetField(name, flags) ?? t.GetProperty(name, flags);
+			if (member != null)
+				return member;
 		}
+		if (required)
+			throw new MissingMemberException(type.Name + " has no member " + name);
 		return null;
 	}
 

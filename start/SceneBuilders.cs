@@ -161,10 +161,8 @@ public static class SceneBuilders
 	{
 		room.panel = SceneKit.Child(root, name, false);
 		room.cards = new CardGUI[maxCards];
-		var cellSizes = new Dictionary<string, int>();
-		foreach (string array in new[] { "numberTexts", "calledMarks", "daubMarks", "freeMarks", "xpMarks", "coinsMarks", "ticketsMarks",
-			"chestsMarks", "energyMarks", "keysMarks", "instantBingoMarks", "boostTexts" })
-			cellSizes["CardGUI." + array] = cells;
+		// Every array of CardGUI is indexed like the card's cells.
+		var cellSizes = typeof(CardGUI).GetFields().Where(f => f.FieldType.IsArray).ToDictionary(f => "CardGUI." + f.Name, f => cells);
 		for (int i = 0; i < maxCards; i++)
 		{
 			room.cards[i] = SceneKit.Add<CardGUI>(room.panel, "cards[" + i + "]");
@@ -269,7 +267,13 @@ public static class SceneBuilders
 
 		eco.m_ShopGUI.dealPrefab = Prefab<DealUI>("Deal", deal => SceneKit.Fill(deal));
 		SceneKit.FillPanel(go, eco.m_TopBarGUI, "EconomicGUI.m_TopBarGUI", true, sizes);
-		SceneKit.FillPanel(go, eco.m_ShopGUI, "EconomicGUI.m_ShopGUI", false, sizes);
+		// The shop: one sub-panel per currency, each holding its deals.
+		EconomicGUI.ShopGUI shop = eco.m_ShopGUI;
+		shop.panel = SceneKit.Child(go, "m_ShopGUI", false);
+		Popup(shop.panel, shop, "coinsPanel", "coinsContent");
+		Popup(shop.panel, shop, "ticketsPanel", "ticketsContent", "rewardedVideoButton");
+		Popup(shop.panel, shop, "energyPanel", "energyContent");
+		Popup(shop.panel, shop, "keysPanel", "keysContent");
 		SceneKit.FillPanel(go, eco.m_TimeDealGUI, "EconomicGUI.m_TimeDealGUI", false, sizes);
 		SceneKit.FillPanel(go, eco.m_DailyRewardGUI, "EconomicGUI.m_DailyRewardGUI", false, sizes);
 		SceneKit.FillPanel(go, eco.m_SettingsGUI, "EconomicGUI.m_SettingsGUI", false, sizes);
@@ -317,8 +321,8 @@ public static class SceneBuilders
 		eco.m_FriendsGUI.friendDeleteDialogGUI.gameObject.SetActive(false);
 		SceneKit.FillPanel(go, eco.m_CollectionsGUI, "EconomicGUI.m_CollectionsGUI", false, sizes);
 
-		// The profile: the player's name, picture and level in the bar, the rest in its panel.
-		ProfileGUI profile = eco.m_ProfileGUI = SceneKit.Add<ProfileGUI>(go, "m_ProfileGUI");
+		// The profile: the player's name, picture and level on the top bar, the rest in its panel.
+		ProfileGUI profile = eco.m_ProfileGUI = SceneKit.Add<ProfileGUI>(eco.m_TopBarGUI.panel, "m_ProfileGUI");
 		profile.panel = SceneKit.Child(profile.gameObject, "panel", false);
 		profile.playerImage = SceneKit.Add<RawImage>(profile.gameObject, "playerImage");
 		profile.playerNameText = SceneKit.Add<Text>(profile.gameObject, "playerNameText");

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine's AudioSource, AudioListener and ParticleSystem: state only, nothing is heard or drawn.
 namespace UnityEngine
 {
-	public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
+	public enum AudioRolloffMode { Logarithmic = 0, Linear = 1 }
 
 	public sealed class AudioSource : Behaviour
 	{

@@ -20,8 +20,10 @@ namespace UnityEngine
 
 		public static void Reset(string dataDir)
 		{
-			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
-			objects.Clear();
+			// OnDestroy may make new objects; a few rounds take those too, the rest go without messages.
+			for (int round = 0; round < 3 && objects.Count > 0; round++)
+				foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+			foreach (GameObject go in objects.ToArray()) DestroyTree(go, false);
 			pendingDestroy.Clear();
 			pendingScene = null;
 			Scheduler.Clear();
@@ -148,19 +150,21 @@ namespace UnityEngine
 			}
 		}
 
+		// go has just become active in the hierarchy: its components and its active children wake.
 		internal static void Activate(GameObject go)
 		{
-			if (!go.activeSelf || go.destroyed) return;
 			foreach (Component c in go.components.ToArray())
 				if (go.activeInHierarchy) Wake(c);
-			foreach (Transform child in go.transform.children.ToArray()) Activate(child.gameObject);
+			foreach (Transform child in go.transform.children.ToArray())
+				if (child.gameObject.activeInHierarchy) Activate(child.gameObject);
 		}
 
+		// go has just left the hierarchy's active part: OnDisable for it and the children that were active.
 		internal static void Deactivate(GameObject go)
 		{
-			if (!go.activeSelf) return;
 			foreach (Component c in go.components.ToArray()) Disable(c);
-			foreach (Transform child in go.transform.children.ToArray()) Deactivate(child.gameObject);
+			foreach (Transform child in go.transform.children.ToArray())
+				if (child.gameObject.activeSelf) Deactivate(child.gameObject);
 		}
 
 		static void Disable(Component c)

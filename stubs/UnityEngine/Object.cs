@@ -40,9 +40,9 @@ namespace UnityEngine
 			if (root != null && root.keep == SceneKind.Scene) root.keep = SceneKind.DontDestroy;
 		}
 
-		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, position); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, null); }
+		public static Object Instantiate(Object original) { return Cloner.Clone(original, null); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, position); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
 
 		public static T FindObjectOfType<T>() where T : Object
 		{
