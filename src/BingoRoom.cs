@@ -13,6 +13,9 @@ public abstract class BingoRoom<T> : Singleton<T>, IBingoRoom where T : MonoBeha
 	private const int SECONDS_TO_START = 15;
 	private const float PAUSE_AFTER_PRIZE = 5f;
 	private const float PAUSE_AFTER_LAST_BALL = 2f;
+	// The end shows the round over, the winners and then the result (5 s), which the player collects
+	// before the next game's cards are bought: buying starts a new game result.
+	private const float PAUSE_AFTER_END = 10f;
 	private const int BASE_JACKPOT_CARDS = 500;
 	// Ranking of a player whose cards are not counted yet.
 	private const int NO_RANKING = 99;
@@ -454,7 +457,7 @@ public abstract class BingoRoom<T> : Singleton<T>, IBingoRoom where T : MonoBeha
 
 		_GameState = GameState.EndGame;
 		roomBroadcaster.BroadcastGameState(_GameState, null);
-		Invoke("StartNewGame", PAUSE_AFTER_PRIZE);
+		Invoke("StartNewGame", PAUSE_AFTER_END);
 	}
 
 	/// <summary>

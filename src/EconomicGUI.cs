@@ -392,6 +392,8 @@ public class EconomicGUI : MonoBehaviour
 		ClosePanels ();
 		UpdateDailyReward ();
 		m_DailyRewardGUI.panel.SetActive (true);
+		// The leaderboard bonus follows the player's place, asked anew; UpdateTimes shows it.
+		BackendController.GetLeaderboardPosition (null);
 		SoundController.Instance.Play_SoundClick ();
 	}
 

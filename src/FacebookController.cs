@@ -360,6 +360,8 @@ public class FacebookController
                             Debug.Log("Friend " + key);
                         }
 
+                        Singleton<PlayerController>.Instance.Player.tFriendReq += requestArray.Length;
+
                         // Analytics Facebook Request
                         BingoAnalytics.TrackEventAppRequest(requestArray.Length, requestArray);
 

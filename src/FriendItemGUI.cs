@@ -124,10 +124,12 @@ public class FriendItemGUI : MonoBehaviour
 		if (notificationsToggle.isOn)
 		{
 			Singleton<PlayerController>.Instance.FollowFriend (PlayerId);
+			BingoAnalytics.TrackEventFriendNotifiqueYes ();
 		}
 		else
 		{
 			Singleton<PlayerController>.Instance.UnfollowFriend (PlayerId);
+			BingoAnalytics.TrackEventFriendNotifiqueNo ();
 		}
 	}
 }

@@ -100,7 +100,8 @@ public class Loading : MonoBehaviour
 
 	/// <summary>
 	/// Analytics start once the consents are known. A player linked to Facebook logs in with it, a
-	/// new player chooses, anyone else logs in with the device id.
+	/// new player chooses on its first start (SanePlayer counts the starts), and so does a guest sent
+	/// back here from the game (the Facebook objective's button); anyone else logs in with the device id.
 	/// </summary>
 	void Login()
 	{
@@ -110,7 +111,7 @@ public class Loading : MonoBehaviour
 		Debug.Log ("[Loading 4] Login");
 		if (!string.IsNullOrEmpty (Singleton<PlayerController>.Instance.Player.fbId)) {
 			OnFacebookLogin ();
-		} else if (Singleton<PlayerController>.Instance.IsNewPlayer ()) {
+		} else if ((Singleton<PlayerController>.Instance.IsNewPlayer () && Singleton<PlayerController>.Instance.Player.timesPlayed <= 1) || BackendController.IsLoggedIn ()) {
 			m_LoginPopup.SetActive (true);
 		} else {
 			OnGuestLogin ();

@@ -128,6 +128,13 @@ public class RewardedActionsController : Singleton<RewardedActionsController>
                     SetActionDone(_Action.code);
                 }
                 break;
+            case ActionType.InviteFacebookFriends:
+                progressDictionary[_Action.code] = Singleton<PlayerController>.Instance.Player.tFriendReq.ToString() + "/" + _Action.number.ToString();
+                if (Singleton<PlayerController>.Instance.Player.tFriendReq >= _Action.number)
+                {
+                    SetActionDone(_Action.code);
+                }
+                break;
             case ActionType.PrivateChatMessages:
                 progressDictionary[_Action.code] = Singleton<PlayerController>.Instance.Player.totalPrivateChatMessages.ToString() + "/" + _Action.number.ToString();
                 if (Singleton<PlayerController>.Instance.Player.totalPrivateChatMessages >= _Action.number)

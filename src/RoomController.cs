@@ -303,6 +303,36 @@ public class RoomController : Singleton<RoomController>
         room.SendChatSticker(Singleton<PlayerController>.Instance.GetPlayerId(), null, sticker);
     }
 
+    public void SendPrivateChatMessage(string receiverId, string msg)
+    {
+        if (msg.Length >= 2)
+        {
+            Singleton<PlayerController>.Instance.Player.totalPrivateChatMessages++;
+        }
+        room.SendChatMessage(Singleton<PlayerController>.Instance.GetPlayerId(), receiverId, msg);
+    }
+
+    public void SendPrivateChatSticker(string receiverId, int sticker)
+    {
+        Singleton<PlayerController>.Instance.Player.totalPrivateChatMessages++;
+        room.SendChatSticker(Singleton<PlayerController>.Instance.GetPlayerId(), receiverId, sticker);
+    }
+
+    public void RequestPrivateChat(string receiverId)
+    {
+        room.RequestPrivateChat(Singleton<PlayerController>.Instance.GetPlayerId(), receiverId);
+    }
+
+    public void ResponsePrivateChat(string receiverId, bool wannachat)
+    {
+        room.ResponsePrivateChat(Singleton<PlayerController>.Instance.GetPlayerId(), receiverId, wannachat);
+    }
+
+    public void LeavePrivateChat(string receiverId)
+    {
+        room.LeavePrivateChat(Singleton<PlayerController>.Instance.GetPlayerId(), receiverId);
+    }
+
     public RoomProperties GetRoomProperties()
     {
         return actualRoomProperties;

@@ -6,7 +6,8 @@ using I2.Loc;
 /// <summary>
 /// The room's chat: the last messages, newest at the end of messageTexts, and the player's own
 /// messages and stickers. A private message (senderId set) is shown after "@" and the other
-/// player's name. A line's player can be added as a friend or reported.
+/// player's name. A line's player can be added as a friend, reported or asked to a private chat;
+/// while one is open the player's messages and stickers go to that player only.
 /// </summary>
 public class SocialChatGUI : MonoBehaviour, IRoomReceiver
 {
@@ -14,9 +15,11 @@ public class SocialChatGUI : MonoBehaviour, IRoomReceiver
 	public RawImage[] stickerImages;
 	public InputField messageInputField;
 	public GameObject stickersPanel;
+	public Text privateChatText;
 
 	private List<ChatMessage> m_Messages = new List<ChatMessage>();
 	private List<string> m_Partners = new List<string>();
+	private string m_PrivatePartner;
 
 	public void OnRoomProperties(RoomProperties _RoomProperties) { }
 
@@ -32,6 +35,12 @@ public class SocialChatGUI : MonoBehaviour, IRoomReceiver
 
 	public void OnGameChatMessage(ChatMessage message, string senderId)
 	{
+		if (message.type == ChatMessageType.PrivateChatResponseOK) {
+			SetPrivatePartner (message.user);
+		} else if (message.type == ChatMessageType.UserLeavePrivateChat && message.user == m_PrivatePartner) {
+			SetPrivatePartner (null);
+		}
+
 		m_Messages.Add (message);
 		m_Partners.Add (senderId);
 		if (m_Messages.Count > messageTexts.Length) {
@@ -63,7 +72,11 @@ public class SocialChatGUI : MonoBehaviour, IRoomReceiver
 			return;
 		}
 
-		Singleton<RoomController>.Instance.SendChatMessage (msg);
+		if (m_PrivatePartner != null) {
+			Singleton<RoomController>.Instance.SendPrivateChatMessage (m_PrivatePartner, msg);
+		} else {
+			Singleton<RoomController>.Instance.SendChatMessage (msg);
+		}
 		messageInputField.text = "";
 	}
 
@@ -79,7 +92,51 @@ public class SocialChatGUI : MonoBehaviour, IRoomReceiver
 		if (Singleton<PlayerController>.Instance.Player.chatBanned) {
 			return;
 		}
-		Singleton<RoomController>.Instance.SendChatSticker (sticker);
+		if (m_PrivatePartner != null) {
+			Singleton<RoomController>.Instance.SendPrivateChatSticker (m_PrivatePartner, sticker);
+		} else {
+			Singleton<RoomController>.Instance.SendChatSticker (sticker);
+		}
+	}
+
+	public void OnRequestPrivateChat(int line)
+	{
+		string playerId = m_Messages[line].user;
+		if (playerId != Singleton<PlayerController>.Instance.GetPlayerId ()) {
+			Singleton<RoomController>.Instance.RequestPrivateChat (playerId);
+		}
+		SoundController.Instance.Play_SoundClick ();
+	}
+
+	/// <summary>
+	/// Answers the private chat request shown on that line.
+	/// </summary>
+	public void OnAnswerPrivateChat(int line, bool wannachat)
+	{
+		if (m_Messages[line].type != ChatMessageType.PrivateChatRequest) {
+			return;
+		}
+		Singleton<RoomController>.Instance.ResponsePrivateChat (m_Messages[line].user, wannachat);
+		if (wannachat) {
+			SetPrivatePartner (m_Messages[line].user);
+		}
+		SoundController.Instance.Play_SoundClick ();
+	}
+
+	public void OnLeavePrivateChat()
+	{
+		if (m_PrivatePartner != null) {
+			Singleton<RoomController>.Instance.LeavePrivateChat (m_PrivatePartner);
+			SetPrivatePartner (null);
+		}
+		SoundController.Instance.Play_SoundClick ();
+	}
+
+	void SetPrivatePartner(string playerId)
+	{
+		m_PrivatePartner = playerId;
+		privateChatText.gameObject.SetActive (playerId != null);
+		privateChatText.text = playerId != null ? "@" + Singleton<InfoController>.Instance.GetPlayerName (playerId) : "";
 	}
 
 	public void OnAddFriend(int line)

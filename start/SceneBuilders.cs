@@ -144,6 +144,7 @@ public static class SceneBuilders
 			["BingoBallsSlider.balls"] = LastBalls,
 			["BingoBall.BgColours"] = 10,   // BingoBall.SetNumber colours by column (1..9) or by tens (0..9)
 		};
+		Popup(common.boostersGUI.gameObject, common.boostersGUI, "boosterPopup", "boosterDescriptionText", "energyCostText", "energyText");
 		foreach (Component c in new Component[] { common.boostersGUI, common.prizesGUI, receivers.gameInfoGUI, receivers.gameInfoWaitingNextGameGUI,
 			receivers.socialChatGUI, receivers.bingoBallsSlider, receivers.infoRewardsGUI })
 			SceneKit.Fill(c, roomSizes);
@@ -153,6 +154,10 @@ public static class SceneBuilders
 			ball.gameObject.SetActive(false);
 
 		SceneKit.Fill(gui, sizes);
+		// The no-repeat-numbers option shows the player's saved choice and saves each change.
+		Toggle noRepeat = gui.m_BuyCardsGUI.noRepeatNumbersToggle;
+		noRepeat.isOn = Singleton<PlayerController>.Instance.Player.noRepeatNumbers;
+		noRepeat.onValueChanged.AddListener(Singleton<PlayerController>.Instance.SetNoRepeatNumbers);
 		root.SetActive(true);
 	}
 
@@ -262,7 +267,6 @@ public static class SceneBuilders
 		var sizes = new Dictionary<string, int>
 		{
 			["EconomicGUI.m_CollectionsGUI.itemImages"] = info.Rooms.Min(r => r.collection.Length),
-			["ProfileGUI.signs"] = 12,   // UtilsBingo.GetSignByDate: 0 Aries .. 11 Pisces
 		};
 
 		eco.m_ShopGUI.dealPrefab = Prefab<DealUI>("Deal", deal => SceneKit.Fill(deal));
@@ -315,6 +319,7 @@ public static class SceneBuilders
 		{
 			SceneKit.Fill(row);
 			row.botLocationText.gameObject.SetActive(false);
+			row.offlineText.SetActive(false);
 		});
 		SceneKit.Fill(friends);
 		SceneKit.FillPanel(go, eco.m_FriendsGUI, "EconomicGUI.m_FriendsGUI", false, sizes);
@@ -323,6 +328,8 @@ public static class SceneBuilders
 
 		// The profile: the player's name, picture and level on the top bar, the rest in its panel.
 		ProfileGUI profile = eco.m_ProfileGUI = SceneKit.Add<ProfileGUI>(eco.m_TopBarGUI.panel, "m_ProfileGUI");
+		// The sign pictures, blank and named after the sign (UtilsBingo.GetSignByDate: 0 Aries .. 11 Pisces).
+		profile.signs = Enumerable.Range(0, 12).Select(i => (Texture)new Texture2D(1, 1) { name = "sign" + i }).ToArray();
 		profile.panel = SceneKit.Child(profile.gameObject, "panel", false);
 		profile.playerImage = SceneKit.Add<RawImage>(profile.gameObject, "playerImage");
 		profile.playerNameText = SceneKit.Add<Text>(profile.gameObject, "playerNameText");

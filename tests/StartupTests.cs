@@ -1,6 +1,8 @@
+using PlayFab;
 using UnityEngine;
 using Xunit;
 
+// Issues 6 and 7: the two programs' starts, the start-up (consent, login, saved player) and the main menu.
 public class StartupTests
 {
 	[Fact]
@@ -9,7 +11,140 @@ public class StartupTests
 		Play play = new Play();
 		play.ToMainMenu();
 		string screen = play.Show();
-		Assert.Equal(Singleton<InfoController>.Instance.GameInfo.Rooms.Length, Object.FindObjectsOfType<ScrollRoom>().Length);
-		Assert.Contains("MainMenu", screen);
+		GameInfo info = Singleton<InfoController>.Instance.GameInfo;
+		Assert.Equal(info.Rooms.Length, Object.FindObjectsOfType<ScrollRoom>().Length);
+		// Rooms above the player's level are locked.
+		Assert.Contains("MainMenu/roomsContent/Room0/unlocked: button", screen);
+		Assert.Contains("MainMenu/roomsContent/Room1/locked: button", screen);
+		Assert.Contains("Room1/bingoTypeText: \"Bingo 90\"", screen);
+		// The top bar shows the config's new player.
+		Assert.Contains("m_TopBarGUI/coinsText: \"" + info.InitialPlayer.coins + "\"", screen);
+		Assert.Contains("m_TopBarGUI/ticketsText: \"" + info.InitialPlayer.tickets + "\"", screen);
+		Assert.Contains("m_TopBarGUI/energyText: \"" + info.InitialPlayer.energy + "\"", screen);
+		Assert.Contains("m_TopBarGUI/keysText: \"" + info.InitialPlayer.keys + "\"", screen);
+		Assert.Contains("m_TopBarGUI/levelText: \"" + info.InitialPlayer.level + "\"", screen);
+		Assert.Contains("m_TopBarGUI/xpText: \"" + info.InitialPlayer.xp + "/", screen);
+		// A new player is not asked to rate the game.
+		Assert.False(Play.Get<RateFeedbackGUI>().m_EnjoyPopup.activeSelf);
+	}
+
+	[Fact]
+	public void OperatorStartShowsItsRoomGroupButtons()
+	{
+		Play play = new Play("Admin");
+		play.WaitFor(() => Play.Get<AdminGUI>().m_GroupPanel.activeSelf, 10);
+		string screen = play.Show();
+		RoomGroup[] groups = Singleton<InfoController>.Instance.GameInfo.RoomGroups;
+		for (int i = 0; i < groups.Length; i++)
+			Assert.Contains("Admin/m_GroupPanel/m_GroupButtons[" + i + "]/name: \"" + groups[i].locales + "\"", screen);
+	}
+
+	[Fact]
+	public void FirstStartAsksConsentAndLoginThenTheSecondStartLoadsTheSavedPlayer()
+	{
+		Play play = new Play();
+		play.WaitFor(() => Play.Get<Loading>().m_ConsentPopup.activeSelf, 10);
+		play.Do("set Loading.m_AdsConsentToggle.isOn false", "call Loading.OnConsentOK");
+		Assert.False(Play.Player.gdprAdsConsent);
+		Assert.True(Play.Get<Loading>().m_LoginPopup.activeSelf);
+		play.Do("call Loading.OnGuestLogin");
+		play.WaitFor(() => Application.loadedLevelName == "MainMenu", 20);
+		string id = Play.Player.playerId;
+		Assert.Equal(BackendController.PlayFabId, id);
+		play.Do("call PlayerController.SpendCoins 10");
+
+		play.Start("Loading");
+		// No question this time: the saved player logs in by itself.
+		play.WaitFor(() => Application.loadedLevelName == "MainMenu", 20);
+		play.Wait(1);
+		Assert.Equal(id, Play.Player.playerId);
+		Assert.False(Play.Player.gdprAdsConsent);
+		Assert.Contains("m_TopBarGUI/coinsText: \"" + (Singleton<InfoController>.Instance.GameInfo.InitialPlayer.coins - 10) + "\"", play.Show());
+	}
+
+	[Fact]
+	public void FacebookLoginLogsInTheFacebookUser()
+	{
+		Play play = new Play();
+		play.WaitFor(() => Play.Get<Loading>().m_ConsentPopup.activeSelf, 10);
+		play.Do("call Loading.OnConsentOK", "call Loading.OnFacebookLogin");
+		play.WaitFor(() => Application.loadedLevelName == "MainMenu", 20);
+		play.Wait(1);
+		Assert.Equal("100000000000001", Play.Player.fbId);
+		Assert.True(BackendController.IsLoggedIn());
+		Assert.True(PlayerController.online);
+		Assert.Contains("m_ProfileGUI/playerNameText: \"Sam\"", play.Show());
+	}
+
+	[Fact]
+	public void EnteringAnUnlockedRoomOpensTheGame()
+	{
+		Play play = new Play();
+		play.ToMainMenu();
+		play.Do("call ScrollRoom[0].OnRoom");
+		play.WaitFor(() => Application.loadedLevelName == "Game", 10);
+		play.Wait(1);
+		Assert.Equal(0, Play.Player.selectedRoom);
+		Assert.True(Singleton<RoomController>.Instance.PublicGame);
+		Assert.True(Play.Get<GameGUI>().m_Room75.panel.activeSelf);
+	}
+
+	[Fact]
+	public void LockedRoomShowsTheLevelThatUnlocksIt()
+	{
+		Play play = new Play();
+		play.ToMainMenu();
+		play.Do("call ScrollRoom[2].OnLockedRoom");
+		play.Wait(1);
+		MainMenu menu = Play.Get<MainMenu>();
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.True(menu.m_LockedRoomPopup.activeSelf);
+		Assert.Equal(Singleton<InfoController>.Instance.GameInfo.Rooms[2].level.ToString(), menu.m_LockedRoomLevelText.text);
+		play.Do("call MainMenu.OnLockedClose");
+		Assert.False(menu.m_LockedRoomPopup.activeSelf);
+	}
+
+	[Fact]
+	public void PrivateGameNeedsAPasswordAndSetsTheRoomsPrivateGame()
+	{
+		Play play = new Play();
+		play.ToMainMenu();
+		play.Do("call MainMenu.OpenPrivateGame", "call MainMenu.OnPrivateGame 0");
+		play.Wait(1);
+		Assert.Equal("MainMenu", Application.loadedLevelName);   // no password, no game
+
+		play.Do("set MainMenu.m_PrivateGameGUI.passwordInputField.text \" abc \"", "call MainMenu.OnPrivateGame 0");
+		play.WaitFor(() => Application.loadedLevelName == "Game", 10);
+		RoomController rooms = Singleton<RoomController>.Instance;
+		Assert.False(rooms.PublicGame);
+		Assert.Equal(0, rooms.PrivateRoomNum);
+		Assert.Equal("abc", rooms.PrivateRoomPassword);
+	}
+
+	[Fact]
+	public void LoginErrorPlaysOffline()
+	{
+		Play play = new Play();
+		PlayFabTitle.RefuseLogin(SystemInfo.deviceUniqueIdentifier, PlayFabErrorCode.InvalidParams);
+		play.ToMainMenu();
+		Assert.False(PlayerController.online);
+		Assert.False(BackendController.IsLoggedIn());
+		Assert.False(PhotonNetwork.connected);
+		// Room 3 is an online room: shown offline.
+		Assert.True(Singleton<InfoController>.Instance.GameInfo.Rooms[3].online);
+		Assert.Contains("Room3/onlineText: \"Offline\"", play.Show());
+	}
+
+	[Fact]
+	public void BannedAccountStaysAtTheBannedPopup()
+	{
+		Play play = new Play();
+		PlayFabTitle.RefuseLogin(SystemInfo.deviceUniqueIdentifier, PlayFabErrorCode.AccountBanned);
+		play.WaitFor(() => Play.Get<Loading>().m_ConsentPopup.activeSelf, 10);
+		play.Do("call Loading.OnConsentOK", "call Loading.OnGuestLogin");
+		play.Wait(5);
+		Assert.Equal("Loading", Application.loadedLevelName);
+		Assert.True(Play.Get<Loading>().m_BannedPopup.activeSelf);
+		Assert.False(BackendController.IsLoggedIn());
 	}
 }

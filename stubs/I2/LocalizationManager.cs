@@ -9,7 +9,12 @@ namespace I2.Loc
 	{
 		static Dictionary<string, string> terms;
 
-		public static string CurrentLanguageCode { get; set; } = "en";
+		// The chosen language is kept in PlayerPrefs, so it stays across starts (English until one is chosen).
+		public static string CurrentLanguageCode
+		{
+			get { return PlayerPrefs.HasKey("I2 Language") ? PlayerPrefs.GetString("I2 Language") : "en"; }
+			set { PlayerPrefs.SetString("I2 Language", value); }
+		}
 		public static string CurrentRegionCode { get; set; } = "";
 
 		// A term missing from the file comes back as the term itself, so the gap shows on screen and in the log.

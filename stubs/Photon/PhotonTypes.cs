@@ -51,6 +51,7 @@ public class RoomOptions
 public class PhotonPlayer
 {
 	readonly Hashtable properties = new Hashtable();
+	internal readonly List<string> received = new List<string>();	// a remote player's RPCs (PhotonServerStandIn's test hook)
 
 	public int ID { get; internal set; } = -1;
 	public Hashtable CustomProperties { get { return properties; } }

@@ -9,10 +9,12 @@ public class PhotonView : UnityEngine.MonoBehaviour
 		return component.GetComponent<PhotonView>();
 	}
 
-	// There is no other client: an RPC for everyone (or the master, when that is this client) runs here only.
+	// An RPC for everyone (or the master, when that is this client) runs here; the room's remote players (test hook) only note it.
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
 	{
 		if (!InRoom(methodName)) return;
+		foreach (PhotonPlayer other in PhotonNetwork.otherPlayers)
+			if (target != PhotonTargets.MasterClient || other == PhotonNetwork.masterClient) Note(other, methodName, parameters);
 		switch (target)
 		{
 			case PhotonTargets.Others:
@@ -29,7 +31,14 @@ public class PhotonView : UnityEngine.MonoBehaviour
 
 	public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
 	{
-		if (InRoom(methodName) && targetPlayer == PhotonNetwork.player) Execute(methodName, parameters);
+		if (!InRoom(methodName)) return;
+		if (targetPlayer == PhotonNetwork.player) Execute(methodName, parameters);
+		else if (PhotonNetwork.room.players.Contains(targetPlayer)) Note(targetPlayer, methodName, parameters);
+	}
+
+	static void Note(PhotonPlayer remote, string methodName, object[] parameters)
+	{
+		remote.received.Add(methodName + " " + string.Join(" ", parameters ?? new object[0]));
 	}
 
 	static bool InRoom(string methodName)
@@ -40,7 +49,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 	}
 
 	// Calls the [PunRPC] method of that name on every script of this object, private ones included.
-	void Execute(string methodName, object[] parameters)
+	internal void Execute(string methodName, object[] parameters)
 	{
 		if (this == null) return;
 		parameters = parameters ?? new object[0];

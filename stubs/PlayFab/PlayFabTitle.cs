@@ -30,6 +30,14 @@ namespace PlayFab
 		static List<Account> accounts;
 		static string loadedFrom;
 		static Account current;
+		static readonly Dictionary<string, PlayFabErrorCode> refusedLogins = new Dictionary<string, PlayFabErrorCode>();
+
+		/// <summary>Test hook: until Reset, the login with that custom id is refused with that code
+		/// (AccountBanned: a banned account).</summary>
+		public static void RefuseLogin(string customId, PlayFabErrorCode code)
+		{
+			refusedLogins[customId] = code;
+		}
 
 		/// <summary>Test hook: forgets the title and the session, as a new start of the program does; the next
 		/// call reloads the title from the file under the current persistentDataPath (none there: an empty title).</summary>
@@ -38,6 +46,7 @@ namespace PlayFab
 			accounts = null;
 			loadedFrom = null;
 			current = null;
+			refusedLogins.Clear();
 			PlayFabCallbacks.DropPending();
 		}
 
@@ -113,8 +122,12 @@ namespace PlayFab
 			return new LoginResult { PlayFabId = a.PlayFabId, NewlyCreated = created };
 		}
 
-		internal static LoginResult LoginWithCustomId(string id, bool? create) =>
-			Login(a => a.CustomId, a => a.CustomId = id, id, create);
+		internal static LoginResult LoginWithCustomId(string id, bool? create)
+		{
+			if (id != null && refusedLogins.TryGetValue(id, out PlayFabErrorCode code))
+				throw new Refused(code, "Login refused: " + code);
+			return Login(a => a.CustomId, a => a.CustomId = id, id, create);
+		}
 
 		internal static LoginResult LoginWithFacebook(string token, bool? create) =>
 			Login(a => a.FacebookToken, a => a.FacebookToken = token, token, create);
