@@ -293,6 +293,7 @@ public class GameTests
 		Assert.False(report.reportButton.interactable);
 		p.Do("set GameGUI.m_ReportPlayerGUI.comment.text \"cheats\"", "call GameGUI.OnCommentChange");
 		Assert.True(report.reportButton.interactable);
+		// A bot has no backend account: the backend refuses the report, and the popup says reported all the same.
 		p.Do("call GameGUI.OnReportPlayer");
 		Assert.False(report.reportButton.interactable);
 		p.Wait(0.2f);
