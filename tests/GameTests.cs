@@ -204,8 +204,7 @@ public class GameTests
 	[Fact]
 	public void TheTutorialIsAFreeTutorialCardWithPopupsOnLineAndDoubleAndEndsWithItsDialog()
 	{
-		Play p = new Play();
-		p.ToMainMenu();
+		Play p = Play.AtMainMenu();
 		p.EnterRoom(0);
 		Assert.True(Gui.m_Tutorial.activeSelf);
 		Assert.False(Gui.m_HomeButton.activeSelf);
@@ -321,8 +320,7 @@ public class GameTests
 	static Play InRoom(int room)
 	{
 		Play p = PastTutorial();
-		while (Me.GetLevel() < Info.Rooms[room].level)
-			p.Do("call PlayerController.AddXP " + (Me.GetLevelXP() + 1) + " true");
+		p.LevelUpTo(Info.Rooms[room].level);
 		p.EnterRoom(room);
 		return p;
 	}
@@ -332,8 +330,7 @@ public class GameTests
 	{
 		Play p = InRoom(0);
 		Leave(p, "OnHomeConfirm");
-		while (Me.GetLevel() < Info.Rooms[3].level)
-			p.Do("call PlayerController.AddXP " + (Me.GetLevelXP() + 1) + " true");
+		p.LevelUpTo(Info.Rooms[3].level);
 		p.EnterRoom(3);
 		p.WaitFor(() => PhotonNetwork.room != null, 10);
 		return p;
@@ -341,12 +338,8 @@ public class GameTests
 
 	static Play PastTutorial()
 	{
-		Play p = new Play();
-		p.ToMainMenu();
-		p.EnterRoom(0);
-		p.Do("call GameGUI.onSkipTutorial");
-		p.WaitFor(() => Application.loadedLevelName == "MainMenu", 10);
-		p.Wait(1);
+		Play p = Play.AtMainMenu();
+		p.SkipTutorial();
 		return p;
 	}
 

@@ -9,13 +9,6 @@ public class MenuTests
 {
 	static EconomyInfo Economy { get { return Singleton<InfoController>.Instance.EconomyInfo; } }
 
-	static Play Menu()
-	{
-		Play play = new Play();
-		play.ToMainMenu();
-		return play;
-	}
-
 	// A player past the tutorial with three games over two starts (as the ads and the rate prompt ask).
 	static void Veteran()
 	{
@@ -27,7 +20,7 @@ public class MenuTests
 	[Fact]
 	public void TopBarFollowsTheCurrenciesInTheMenuAndInTheRoom()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		string screen = play.Show();
 		Assert.Contains("m_TopBarGUI/coinsText: \"100\"", screen);
 		Assert.Contains("m_TopBarGUI/ticketsText: \"30\"", screen);
@@ -50,7 +43,7 @@ public class MenuTests
 	[Fact]
 	public void EnergyIsBoughtWithCoinsAndRefusedWithTooFew()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		play.Do("call EconomicGUI.OpenPanelEnergy");
 		play.Wait(0.1f);
 		string screen = play.Show();
@@ -75,7 +68,7 @@ public class MenuTests
 	[Fact]
 	public void AStorePurchaseGrantsNothingUntilPaidThenOnce()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		play.Do("call EconomicGUI.OpenPanelTickets", "call EconomicGUI.OnBuyTickets 1");
 		play.Wait(2);
 		Assert.Equal(30, Play.Controller.GetTickets());
@@ -96,7 +89,7 @@ public class MenuTests
 	[Fact]
 	public void TheOneTimeTicketsPriceIsOfferedOnlyOnce()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		play.Do("call EconomicGUI.OnBuyOneTimeTickets 0");
 		Assert.True(Purchaser.CompletePendingPurchaseForTest());
 		Assert.Equal(30 + Economy.ticketDeals[0].total, Play.Controller.GetTickets());
@@ -110,7 +103,7 @@ public class MenuTests
 	[Fact]
 	public void TheLimitedTimeDealShowsItsTimeLeftAndEndsWhenBought()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		play.Wait(1.1f);
 		Assert.Contains("m_TopBarGUI/timeDealTimeText: \"23h 59m", play.Show());
 
@@ -136,7 +129,7 @@ public class MenuTests
 	[Fact]
 	public void TheRoomsTicketsPanelOffersAVideoThatPaysTickets()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		Veteran();
 		Play.Player.tickets = 0;
 		play.EnterRoom(0);
@@ -155,7 +148,7 @@ public class MenuTests
 	[Fact]
 	public void TheTicketsVideoWaitsForEnoughGamesAndIsNotForPayers()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		play.Do("call EconomicGUI.OpenPanelTickets");
 		Assert.DoesNotContain("ticketsPanel/rewardedVideoButton", play.Show());
 
@@ -172,7 +165,7 @@ public class MenuTests
 	[Fact]
 	public void TheDailyRewardIsCollectedWhenDueWithItsLeaderboardBonus()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		play.Do("call EconomicGUI.OpenPanelDailyReward", "call EconomicGUI.OnCollectDailyReward");
 		play.Wait(1.1f);
 		string screen = play.Show();
@@ -200,7 +193,7 @@ public class MenuTests
 	[Fact]
 	public void ACompletedCollectionAddsItsRoomsDailyBonus()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		for (int i = 0; i < Play.Player.collectedItems.GetLength(1); i++)
 			Play.Player.collectedItems[0, i] = true;
 		Play.Player.rewardLeftTime = DateTime.UtcNow.AddHours(-1);
@@ -216,7 +209,7 @@ public class MenuTests
 	[Fact]
 	public void SettingsAreKeptAcrossStarts()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		// A new language sends the game through the Loading scene for its sounds.
 		play.Do("call EconomicGUI.OpenPanelSettings", "set EconomicGUI.m_SettingsGUI.languageDropdown.value 1", "call EconomicGUI.OnLanguageChange");
 		play.ToMainMenu();
@@ -254,7 +247,7 @@ public class MenuTests
 	[Fact]
 	public void TheRatePromptComesBackToTheMenuAfterGamesAndKeepsTheRating()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		Veteran();
 		Play.Player.appRateLastAskedTime = DateTime.UtcNow.AddDays(-2);
 		ToRoomAndBack(play);
@@ -268,7 +261,7 @@ public class MenuTests
 	[Fact]
 	public void APlayerWhoDeclinesFeedbackIsNotAskedAgain()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		Veteran();
 		Play.Player.appRateLastAskedTime = DateTime.UtcNow.AddDays(-2);
 		ToRoomAndBack(play);

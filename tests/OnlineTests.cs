@@ -170,8 +170,7 @@ public class OnlineTests
 	// A player past the tutorial (skipped in its first game) at the given level, back at the main menu.
 	static Play OnlinePlayer(int level)
 	{
-		Play p = new Play();
-		p.ToMainMenu();
+		Play p = Play.AtMainMenu();
 		p.EnterRoom(0);
 		for (int i = 1; i < level; i++)
 			p.Do("call PlayerController.AddXP 1000 true");

@@ -92,6 +92,30 @@ public class Play
 		Wait(1);
 	}
 
+	/// <summary>A new player at the main menu.</summary>
+	public static Play AtMainMenu()
+	{
+		Play play = new Play();
+		play.ToMainMenu();
+		return play;
+	}
+
+	/// <summary>Skips the tutorial in its first game, back to the main menu.</summary>
+	public void SkipTutorial()
+	{
+		EnterRoom(0);
+		Do("call GameGUI.onSkipTutorial");
+		WaitFor(() => Application.loadedLevelName == "MainMenu", 10);
+		Wait(1);
+	}
+
+	/// <summary>Raises the player to that level through the game's XP.</summary>
+	public void LevelUpTo(int level)
+	{
+		while (Controller.GetLevel() < level)
+			Do("call PlayerController.AddXP " + (Controller.GetLevelXP() + 1) + " true");
+	}
+
 	/// <summary>Enters a room of the config from the main menu.</summary>
 	public void EnterRoom(int room)
 	{

@@ -12,13 +12,6 @@ public class ProfileTests
 {
 	static GameInfo Info { get { return Singleton<InfoController>.Instance.GameInfo; } }
 
-	static Play Menu()
-	{
-		Play play = new Play();
-		play.ToMainMenu();
-		return play;
-	}
-
 	// Another player of the title: an account made by a login with another custom id, with a display
 	// name and coin statistics; the player logs back in with its own device id after.
 	static string OtherPlayer(Play play, string name, int periodCoins, int room0Coins)
@@ -71,7 +64,7 @@ public class ProfileTests
 	[Fact]
 	public void ProfileRenamesChangesAvatarAndBirthdayAndShowsTheStatistics()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		Play.Player.totalBingos = 4;
 		Rename(play, "Fuck Alice");
 		play.Do("call AvatarToggle[7].SetIsOn true", "call AvatarToggle[7].OnValueChange",
@@ -98,7 +91,7 @@ public class ProfileTests
 	[Fact]
 	public void ProfileKeepsTheOldNameForABlankOneAndTheBirthdayForAHalfOne()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		Rename(play, "Alice");
 		play.Do("set ProfileGUI.birthdayDay.value 3", "set ProfileGUI.birthdayMonth.value 11", "call ProfileGUI.OnBirthdayChange");
 		Rename(play, "   ");
@@ -112,7 +105,7 @@ public class ProfileTests
 	[Fact]
 	public void ResetFromTheProfileDialogStartsAgainWithTheResetValues()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		Rename(play, "Alice");
 		Play.Player.coins = 5000;
 		Play.Player.level = 6;
@@ -137,7 +130,7 @@ public class ProfileTests
 	[Fact]
 	public void ObjectivesShowTheirProgressAndPayTheRewardOnceDone()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		play.Do("call EconomicGUI.OpenPanelObjectives");
 		Assert.Equal("0/3", Row("Play 3 games").progressText.text);
 		Assert.False(Row("Play 3 games").collectButton.interactable);
@@ -159,7 +152,7 @@ public class ProfileTests
 	[Fact]
 	public void FacebookObjectivesLogInThroughTheStartAndShareTheGame()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		play.Do("call EconomicGUI.OpenPanelObjectives");
 		Assert.False(Row("Share the game on Facebook").doitButton.interactable);
 
@@ -184,7 +177,7 @@ public class ProfileTests
 	[Fact]
 	public void LeaderboardsShowTheGlobalFriendsAndRoomBoardsWithThePlayersPlace()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		Rename(play, "Alice");
 		string bob = OtherPlayer(play, "Bob", 500, 40);
 		OtherPlayer(play, "Eve", 300, 0);
@@ -219,7 +212,7 @@ public class ProfileTests
 	[Fact]
 	public void FriendsListsBackendFriendsAndUnlockedBotsAndRemovesThroughTheDialog()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		string bob = OtherPlayer(play, "Bob", 0, 0);
 		play.Do("call BackendController.AddFriend " + bob + " null", "call EconomicGUI.OpenPanelFriends");
 		play.Wait(1);
@@ -242,7 +235,7 @@ public class ProfileTests
 	[Fact]
 	public void FriendRequestsAreResetOnlyOnlineOnceTheirTimeHasPassed()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		Play.Player.friendsRequested = new[] { "a", "b" };
 		Play.Player.friendsNextResetTime = BackendController.GetServerTime().AddMinutes(-1);
 		PlayerController.online = false;
@@ -259,7 +252,7 @@ public class ProfileTests
 	[Fact]
 	public void CollectionsShowTheFoundItemsAndACompletedOneAddsItsDailyBonus()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		Play.Player.collectedItems[0, 2] = true;
 		play.Do("call EconomicGUI.OpenPanelCollections");
 		EconomicGUI.CollectionsGUI panel = Play.Get<EconomicGUI>().m_CollectionsGUI;
@@ -282,7 +275,7 @@ public class ProfileTests
 	[Fact]
 	public void FacebookLoginFromTheMenuLinksTheAccountAndInvitesFriends()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		string guestId = Play.Controller.GetPlayerId();
 		play.Do("call EconomicGUI.OpenPanelFriends");
 		Assert.Contains("m_FriendsGUI/facebookLoginButton", play.Show());
@@ -308,7 +301,7 @@ public class ProfileTests
 	[Fact]
 	public void ATakenDisplayNameIsSentAgainWithALongerIdSuffix()
 	{
-		Play play = Menu();
+		Play play = Play.AtMainMenu();
 		string id = Play.Controller.GetPlayerId();
 		PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "other", CreateAccount = true }, null, null);
 		PlayFabClientAPI.UpdateUserTitleDisplayName(new UpdateUserTitleDisplayNameRequest { DisplayName = "Alice||" + id.Substring(0, 4) }, null, null);

@@ -153,8 +153,7 @@ public class RoomTests
 	[Fact]
 	public void APlayerMetInTheRoomIsAddedAsFriendAndReported()
 	{
-		Play p = new Play();
-		p.ToMainMenu();
+		Play p = Play.AtMainMenu();
 		string ann = Play.Controller.GetPlayerId();
 		foreach (string file in new[] { "device-id", "PlayerPrefs.json", "player.gd" })
 			File.Delete(Path.Combine(p.DataDir, file));
@@ -198,10 +197,7 @@ public class RoomTests
 	{
 		p = p ?? new Play();
 		p.ToMainMenu();
-		p.EnterRoom(0);
-		p.Do("call GameGUI.onSkipTutorial");
-		p.WaitFor(() => Application.loadedLevelName == "MainMenu", 10);
-		p.Wait(1);
+		p.SkipTutorial();
 		return p;
 	}
 
@@ -219,8 +215,7 @@ public class RoomTests
 	static Play OnlineRoom(Play p)
 	{
 		p.Do("call PlayerController.SetNewPlayerName Max");
-		while (Play.Controller.GetLevel() < Info().Rooms[3].level)
-			p.Do("call PlayerController.AddXP 1000 true");
+		p.LevelUpTo(Info().Rooms[3].level);
 		p.EnterRoom(3);
 		p.WaitFor(() => PhotonNetwork.room != null, 10);
 		p.Wait(0.5f);

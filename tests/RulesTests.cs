@@ -77,11 +77,8 @@ public class RulesTests
 	/// <summary>A player past the tutorial in room 0 with no bots, so that only the player's calls count.</summary>
 	static Play AloneInRoom(Action<RoomProperties> config = null)
 	{
-		Play play = new Play();
-		play.ToMainMenu();
-		play.EnterRoom(0);
-		play.Do("call GameGUI.onSkipTutorial");
-		play.WaitFor(() => Application.loadedLevelName == "MainMenu", 10);
+		Play play = Play.AtMainMenu();
+		play.SkipTutorial();
 		RoomProperties room = Singleton<InfoController>.Instance.GameInfo.Rooms[0];
 		room.maxBots = 0;
 		if (config != null)
@@ -190,8 +187,7 @@ public class RulesTests
 	[Fact]
 	public void ALevelUpQueuesTheNewLevelThenEveryBotAndRoomOfThatLevel()
 	{
-		Play play = new Play();
-		play.ToMainMenu();
+		Play play = Play.AtMainMenu();
 		play.EnterRoom(0);
 		GameGUI.NotificationsGUI popups = Play.Get<GameGUI>().m_NotificationsGUI;
 		GameInfo info = Singleton<InfoController>.Instance.GameInfo;

@@ -8,8 +8,7 @@ public class StartupTests
 	[Fact]
 	public void NewPlayerReachesTheMainMenuWithItsRooms()
 	{
-		Play play = new Play();
-		play.ToMainMenu();
+		Play play = Play.AtMainMenu();
 		string screen = play.Show();
 		GameInfo info = Singleton<InfoController>.Instance.GameInfo;
 		Assert.Equal(info.Rooms.Length, Object.FindObjectsOfType<ScrollRoom>().Length);
@@ -79,8 +78,7 @@ public class StartupTests
 	[Fact]
 	public void EnteringAnUnlockedRoomOpensTheGame()
 	{
-		Play play = new Play();
-		play.ToMainMenu();
+		Play play = Play.AtMainMenu();
 		play.Do("call ScrollRoom[0].OnRoom");
 		play.WaitFor(() => Application.loadedLevelName == "Game", 10);
 		play.Wait(1);
@@ -92,8 +90,7 @@ public class StartupTests
 	[Fact]
 	public void LockedRoomShowsTheLevelThatUnlocksIt()
 	{
-		Play play = new Play();
-		play.ToMainMenu();
+		Play play = Play.AtMainMenu();
 		play.Do("call ScrollRoom[2].OnLockedRoom");
 		play.Wait(1);
 		MainMenu menu = Play.Get<MainMenu>();
@@ -107,8 +104,7 @@ public class StartupTests
 	[Fact]
 	public void PrivateGameNeedsAPasswordAndSetsTheRoomsPrivateGame()
 	{
-		Play play = new Play();
-		play.ToMainMenu();
+		Play play = Play.AtMainMenu();
 		play.Do("call MainMenu.OpenPrivateGame", "call MainMenu.OnPrivateGame 0");
 		play.Wait(1);
 		Assert.Equal("MainMenu", Application.loadedLevelName);   // no password, no game
