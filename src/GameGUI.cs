@@ -256,6 +256,9 @@ public class GameGUI : MonoBehaviour,IRoomReceiver
 
 		UpdatePlayerLevelXP ();
 
+		m_BuyCardsGUI.noRepeatNumbersToggle.isOn = Singleton<PlayerController>.Instance.Player.noRepeatNumbers;
+		m_BuyCardsGUI.noRepeatNumbersToggle.onValueChanged.AddListener(Singleton<PlayerController>.Instance.SetNoRepeatNumbers);
+
 		// A negative selected room is clamped to 0, so the lookup and the music index (room + 1)
 		// stay in range.
 		int currentRoomNumber = Singleton<PlayerController>.Instance.GetSelectedRoom();

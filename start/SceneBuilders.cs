@@ -154,10 +154,6 @@ public static class SceneBuilders
 			ball.gameObject.SetActive(false);
 
 		SceneKit.Fill(gui, sizes);
-		// The no-repeat-numbers option shows the player's saved choice and saves each change.
-		Toggle noRepeat = gui.m_BuyCardsGUI.noRepeatNumbersToggle;
-		noRepeat.isOn = Singleton<PlayerController>.Instance.Player.noRepeatNumbers;
-		noRepeat.onValueChanged.AddListener(Singleton<PlayerController>.Instance.SetNoRepeatNumbers);
 		root.SetActive(true);
 	}
 
