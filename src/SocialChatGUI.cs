@@ -109,9 +109,19 @@ public class SocialChatGUI : MonoBehaviour, IRoomReceiver
 	}
 
 	/// <summary>
-	/// Answers the private chat request shown on that line.
+	/// The request line's buttons: accept or decline the private chat request shown on that line.
 	/// </summary>
-	public void OnAnswerPrivateChat(int line, bool wannachat)
+	public void OnAcceptPrivateChat(int line)
+	{
+		AnswerPrivateChat (line, true);
+	}
+
+	public void OnDeclinePrivateChat(int line)
+	{
+		AnswerPrivateChat (line, false);
+	}
+
+	void AnswerPrivateChat(int line, bool wannachat)
 	{
 		if (m_Messages[line].type != ChatMessageType.PrivateChatRequest) {
 			return;

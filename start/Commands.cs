@@ -123,73 +123,66 @@ public class Commands
 		return "\"" + s.Replace("\n", "\\n") + "\"";
 	}
 
-	// call Type[i].Method args… (or Type[i].field.Method args… on a nested object; static methods too)
+	// call Type[i].Method args…: what a UI event can be wired to, a public instance void method with no argument
+	// or one int, float, string or bool argument, on the i-th active component of that type.
 	void Call(string target, List<string> args)
 	{
 		List<string> path = Path(target, out Type type, out int index);
-		if (path.Count == 0)
-			throw new ArgumentException("no method named in '" + target + "'");
-		string name = path[path.Count - 1];
-		path.RemoveAt(path.Count - 1);
-
-		List<MethodInfo> methods = Methods(type, name, args.Count);
-		object obj = null;
-		if (path.Count > 0 || methods.Any(m => !m.IsStatic))
-		{
-			obj = Walk(type, Start(type, index, path), path, path.Count);
-			methods = Methods(obj?.GetType() ?? type, name, args.Count);
-		}
-		if (methods.Count == 0)
-			throw new MissingMethodException("no public method " + name + " with " + args.Count + " argument(s)");
-
-		Exception failure = null;
-		foreach (MethodInfo m in methods)
-		{
-			object[] values;
-			try
-			{
-				values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
-			}
-			catch (Exception e)
-			{
-				failure = e;
-				continue;
-			}
-			object result = m.Invoke(m.IsStatic ? null : obj, values);
-			if (m.ReturnType != typeof(void))
-				output.WriteLine(Format(result));
-			return;
-		}
-		throw failure;
+		if (path.Count != 1 || args.Count > 1)
+			throw new ArgumentException("usage: call Type[i].Method [one argument]");
+		MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
+			.FirstOrDefault(m => m.Name == path[0] && m.ReturnType == typeof(void) && !m.IsGenericMethodDefinition
+				&& m.GetParameters().Length == args.Count && m.GetParameters().All(p => UiArguments.Contains(p.ParameterType)));
+		if (method == null)
+			throw new MissingMethodException("no public void method " + type.Name + "." + path[0] + " with " + args.Count + " int, float, string or bool argument(s)");
+		object[] values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+		method.Invoke(Start(type, index), values);
 	}
 
-	static List<MethodInfo> Methods(Type type, string name, int count)
-	{
-		return type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy)
-			.Where(m => m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length == count).ToList();
-	}
+	static readonly Type[] UiArguments = { typeof(int), typeof(float), typeof(string), typeof(bool) };
 
-	// set Type[i].member.path value (a static member too, e.g. PlayerController.online)
+	// set Type[i].field.path value: public instance fields from the i-th active component, ending in a public field
+	// or in a UI element's value (InputField.text, Toggle.isOn, Slider.value, Dropdown.value).
 	void Set(string target, string value)
 	{
 		List<string> path = Path(target, out Type type, out int index);
 		if (path.Count == 0)
-			throw new ArgumentException("no member named in '" + target + "'");
-		object obj = Walk(type, Start(type, index, path), path, path.Count - 1);
-		MemberInfo member = MemberOf(obj?.GetType() ?? type, Member(path[path.Count - 1], out int item));
-		if (item >= 0)
+			throw new ArgumentException("no field named in '" + target + "'");
+		object obj = Start(type, index);
+		for (int i = 0; i < path.Count - 1; i++)
 		{
-			IList list = (IList)Get(member, obj);
-			Type element = list.GetType().IsArray ? list.GetType().GetElementType() : list.GetType().GetGenericArguments()[0];
-			list[item] = Convert(value, element);
+			obj = Field(obj.GetType(), Member(path[i], out int item)).GetValue(obj);
+			if (item >= 0)
+				obj = ((IList)obj)[item];
+			if (obj == null || (obj is UnityEngine.Object u && u == null))
+				throw new NullReferenceException(string.Join(".", path.Take(i + 1)) + " is null");
 		}
-		else if (member is FieldInfo field)
-			field.SetValue(obj, Convert(value, field.FieldType));
+		string name = Member(path[path.Count - 1], out int last);
+		PropertyInfo uiValue = UiValue(obj, name);
+		if (uiValue != null && last < 0)
+			uiValue.SetValue(obj, Convert(value, uiValue.PropertyType));
+		else if (last >= 0)
+		{
+			IList list = (IList)Field(obj.GetType(), name).GetValue(obj);
+			Type element = list.GetType().IsArray ? list.GetType().GetElementType() : list.GetType().GetGenericArguments()[0];
+			list[last] = Convert(value, element);
+		}
 		else
-			((PropertyInfo)member).SetValue(obj, Convert(value, ((PropertyInfo)member).PropertyType));
+		{
+			FieldInfo field = Field(obj.GetType(), name);
+			field.SetValue(obj, Convert(value, field.FieldType));
+		}
 	}
 
-	// "Type[i].a.b[2].c" → the type, i, and the member path.
+	// The value of a UI element that the player types or toggles.
+	static PropertyInfo UiValue(object obj, string name)
+	{
+		bool ui = (obj is InputField && name == "text") || (obj is Toggle && name == "isOn")
+			|| (obj is Slider && name == "value") || (obj is Dropdown && name == "value");
+		return ui ? obj.GetType().GetProperty(name) : null;
+	}
+
+	// "Type[i].a.b[2].c" → the component type, i, and the member path.
 	static List<string> Path(string target, out Type type, out int index)
 	{
 		Match m = Regex.Match(target, @"^(\w+)(?:\[(\d+)\])?(?:\.(.+))?$");
@@ -200,6 +193,7 @@ public class Commands
 		return m.Groups[3].Success ? m.Groups[3].Value.Split('.').ToList() : new List<string>();
 	}
 
+	// A component type of that name, from any loaded assembly.
 	static Type TypeNamed(string name)
 	{
 		lock (types)
@@ -211,26 +205,18 @@ public class Commands
 					try { return a.GetTypes(); }
 					catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
 				});
-				type = all.Where(t => t.Name == name).OrderBy(t => typeof(Component).IsAssignableFrom(t) ? 0 : 1).FirstOrDefault();
+				type = all.FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t));
 				if (type == null)
-					throw new ArgumentException("no type named " + name);
+					throw new ArgumentException("no component type named " + name);
 				types[name] = type;
 			}
 			return type;
 		}
 	}
 
-	// Where a member path starts: the index-th active component, or nothing when it begins with a static member.
-	static object Start(Type type, int index, List<string> path)
+	// The index-th active component of the type.
+	static Component Start(Type type, int index)
 	{
-		if (path.Count > 0)
-		{
-			MemberInfo first = MemberOf(type, Member(path[0], out int _), false);
-			if ((first as FieldInfo)?.IsStatic == true || (first as PropertyInfo)?.GetMethod?.IsStatic == true)
-				return null;
-		}
-		if (!typeof(Component).IsAssignableFrom(type))
-			throw new ArgumentException(type.Name + " is not a component");
 		List<Component> found = EngineHost.AllGameObjects()
 			.Where(go => go != null && go.activeInHierarchy)
 			.SelectMany(go => go.GetComponents<Component>())
@@ -240,38 +226,11 @@ public class Commands
 		return found[index];
 	}
 
-	// Follows the first count members of path (fields or properties, "name[k]" for an array or list item).
-	static object Walk(Type type, object obj, List<string> path, int count)
+	// A public instance field of that name, declared by the type or a base.
+	static FieldInfo Field(Type type, string name)
 	{
-		for (int i = 0; i < count; i++)
-		{
-			obj = Get(MemberOf(obj?.GetType() ?? type, Member(path[i], out int item)), obj);
-			if (item >= 0)
-				obj = ((IList)obj)[item];
-			if (obj == null || (obj is UnityEngine.Object u && u == null))
-				throw new NullReferenceException(string.Join(".", path.Take(i + 1)) + " is null");
-		}
-		return obj;
-	}
-
-	static object Get(MemberInfo member, object obj)
-	{
-		return member is FieldInfo f ? f.GetValue(obj) : ((PropertyInfo)member).GetValue(obj);
-	}
-
-	// A field or property of that name, public or not, instance or static, declared by the type or a base.
-	static MemberInfo MemberOf(Type type, string name, bool required = true)
-	{
-		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-		for (Type t = type; t != null; t = t.BaseType)
-		{
-			MemberInfo member = (MemberInfo)t.GetField(name, flags) ?? t.GetProperty(name, flags);
-			if (member != null)
-				return member;
-		}
-		if (required)
-			throw new MissingMemberException(type.Name + " has no member " + name);
-		return null;
+		return type.GetField(name, BindingFlags.Instance | BindingFlags.Public)
+			?? throw new MissingFieldException(type.Name + " has no public field " + name);
 	}
 
 	static string Member(string segment, out int item)
@@ -293,19 +252,6 @@ public class Commands
 		if (type.IsEnum)
 			return Enum.Parse(type, s, true);
 		return System.Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
-	}
-
-	static string Format(object value)
-	{
-		if (value == null || (value is UnityEngine.Object u && u == null))
-			return "null";
-		if (value is string s)
-			return s;
-		if (value is UnityEngine.Object o)
-			return o.name;
-		if (value is IEnumerable list)
-			return "[" + string.Join(", ", list.Cast<object>().Select(Format)) + "]";
-		return System.Convert.ToString(value, CultureInfo.InvariantCulture);
 	}
 
 	// Splits on blanks; "double quotes" keep a blank-holding argument together.

@@ -54,7 +54,8 @@ public class GameTests
 	public void WithTooFewTicketsTheTicketsShopOpensAndNoCardIsBought()
 	{
 		Play p = InRoom(0);
-		p.Do("call PlayerController.SpendTickets 29", "call GameGUI.SelectCards 1");
+		Me.SpendTickets(29);
+		p.Do("call GameGUI.SelectCards 1");
 		Assert.True(Play.Get<EconomicGUI>().m_ShopGUI.ticketsPanel.activeInHierarchy);
 		Assert.False(Room.HasCards());
 		Assert.Equal(1, Me.GetTickets());
@@ -68,7 +69,7 @@ public class GameTests
 		p.WaitFor(() => Room.GetBallsCalled().Count > 0, 30);
 		Card card = Room.GetCard(0);
 		int uncalled = Enumerable.Range(0, 25).First(c => !card.isDisabled[c] && !Room.GetBallsCalled().Contains(card.numbers[c]));
-		p.Do("call GameGUI.m_Room75.cards[0].OnCellClick " + uncalled);
+		p.Do("call CardGUI.OnCellClick " + uncalled);
 		Assert.False(Gui.m_Room75.cards[0].daubMarks[uncalled].activeSelf);
 		Assert.Equal("0", Play.Get<PrizesGUI>().xpText.text);
 
@@ -86,7 +87,7 @@ public class GameTests
 		Play p = InRoom(1);
 		p.Do("call GameGUI.SelectCards 2");
 		p.WaitFor(() => Room.GetBallsCalled().Count > 0, 30);
-		p.Do("call GameGUI.m_Room90.cards[0].OnCall");
+		p.Do("call CardGUI[0].OnCall");
 		Assert.False(Gui.m_GameCallGUI.panel.activeSelf);
 		Assert.Equal(GameState.ToLine, Room.GetGameState());
 		Assert.Equal(0, Room.GetGameResult().coins);
@@ -126,7 +127,8 @@ public class GameTests
 	public void TheEndNamesTheWinnersAndOkCollectsTheRewardWithTheLevelUpAndItsNotificationsInTurn()
 	{
 		Play p = InRoom(0);
-		p.Do("call PlayerController.AddXP " + Me.GetLevelXP() + " true", "call GameGUI.SelectCards 0");   // one more XP levels up
+		Me.AddXP(Me.GetLevelXP(), true);
+		p.Do("call GameGUI.SelectCards 0");   // one more XP levels up
 		PlayUntil(p, "m_Room75", () => Gui.m_GameEndGUI.resume.activeInHierarchy, 400);
 		string winner = Singleton<InfoController>.Instance.GetPlayerName(Room.GetGameWinners().line);
 		Assert.Equal(winner + Term("player.calls.line"), Gui.m_GameEndGUI.linePlayerText.text);
@@ -188,7 +190,7 @@ public class GameTests
 		p.Do("call GameGUI.SelectCards 0");
 		while (Room.GetCard(0).hasFreeCell() && Me.GetEnergy() > 0)
 			if (Room.NewBooster().type == BoosterType.MarkCellsBoost)
-				p.Do("call RoomController.BoostCards");
+				Room.BoostCards();
 		PlayUntil(p, "m_RoomFast60", () => Gui.m_GameEndGUI.resume.activeInHierarchy, 400);
 		Assert.True(Room.GetBallsCalled().Count <= Info.Rooms[2].calloutsjackpot);
 
@@ -213,11 +215,11 @@ public class GameTests
 
 		// With the line daubed a popup points at the call button, and the call closes it; then the double line.
 		PlayUntil(p, "m_Room75", () => Gui.m_Room75.tutorialLine.activeSelf, 200, false);
-		p.Do("call GameGUI.m_Room75.cards[0].OnCall");
+		p.Do("call CardGUI[0].OnCall");
 		Assert.False(Gui.m_Room75.tutorialLine.activeSelf);
 		Assert.Equal(Term("user.call.line"), Gui.m_GameCallGUI.callText.text);
 		PlayUntil(p, "m_Room75", () => Gui.m_Room75.tutorialDouble.activeSelf, 200, false);
-		p.Do("call GameGUI.m_Room75.cards[0].OnCall");
+		p.Do("call CardGUI[0].OnCall");
 		Assert.False(Gui.m_Room75.tutorialDouble.activeSelf);
 
 		PlayUntil(p, "m_Room75", () => Gui.m_GameEndGUI.result.activeInHierarchy, 400);
@@ -267,11 +269,13 @@ public class GameTests
 	{
 		Play p = OnlineRoom();
 		int tickets = Me.GetTickets(), energy = Me.GetEnergy();
-		p.Do("call GameGUI.SelectCards 0", "call RoomController.NewBooster", "call RoomController.BoostCards");
+		p.Do("call GameGUI.SelectCards 0");
+		Room.NewBooster();
+		Room.BoostCards();
 		Assert.Equal(tickets - Info.Rooms[3].tickets, Me.GetTickets());
 		Assert.Equal(energy - 1, Me.GetEnergy());
 
-		p.Do("call PhotonServerStandIn.DropConnection DisconnectByClientTimeout");
+		PhotonServerStandIn.DropConnection(DisconnectCause.DisconnectByClientTimeout);
 		p.Wait(0.2f);
 		Assert.True(Gui.m_OnlineMessagesGUI.serverError.activeSelf);
 		p.Do("call GameGUI.onHome");
@@ -357,7 +361,7 @@ public class GameTests
 		{
 			for (int i = 0; i < cards.Length && cards[i].gameObject.activeSelf; i++)
 			{
-				string card = "call GameGUI." + layout + ".cards[" + i + "].";
+				string card = "call CardGUI[" + i + "].";
 				for (int cell = 0; cell < cards[i].calledMarks.Length; cell++)
 					if (cards[i].calledMarks[cell].activeSelf)
 						p.Do(card + "OnCellClick " + cell);

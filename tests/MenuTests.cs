@@ -27,7 +27,7 @@ public class MenuTests
 		Assert.Contains("m_TopBarGUI/energyText: \"10\"", screen);
 		Assert.Contains("m_TopBarGUI/keysText: \"3\"", screen);
 
-		play.Do("call PlayerController.SpendTickets 5");
+		Play.Controller.SpendTickets(5);
 		play.Wait(0.1f);
 		Assert.Contains("m_TopBarGUI/ticketsText: \"25\"", play.Show());
 

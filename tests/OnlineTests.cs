@@ -55,7 +55,7 @@ public class OnlineTests
 		p.WaitFor(() => Room.GetGameState() == GameState.Waiting, 10);
 		p.Do("call GameGUI.SelectCards 0");
 		p.WaitFor(() => Room.GetBallsCalled().Count == 1, 30);
-		p.Do("call GameGUI.m_Room75.cards[0].OnCall");
+		p.Do("call CardGUI[0].OnCall");
 		p.Wait(0.5f);
 		Assert.Equal(GameState.ToLine, Room.GetGameState());
 		Assert.Equal("", Room.GetGameWinners().line);
@@ -66,7 +66,8 @@ public class OnlineTests
 	public void MainMenuShowsThePlayersOfEachOnlineRoomAndAFullRoomIsRefused()
 	{
 		Play p = OnlinePlayer(4);
-		p.Do("call PhotonServerStandIn.AddRoom room75b 3 50", "call PhotonServerStandIn.AddRoom room90b 7 50");
+		PhotonServerStandIn.AddRoom("room75b", 3, 50);
+		PhotonServerStandIn.AddRoom("room90b", 7, 50);
 		p.Wait(1.5f);
 		ScrollRoom[] rooms = Object.FindObjectsOfType<ScrollRoom>().OrderBy(r => r.room).ToArray();
 		Assert.Equal("3/50", rooms[3].onlinePlayersText.text);
@@ -74,7 +75,7 @@ public class OnlineTests
 		Assert.False(rooms[4].onlinePlayersText.gameObject.activeSelf);   // level 5 room, still locked
 		Assert.False(rooms[0].onlinePlayersText.gameObject.activeSelf);   // offline room
 
-		p.Do("call PhotonServerStandIn.AddRoom room75b 50 50");
+		PhotonServerStandIn.AddRoom("room75b", 50, 50);
 		p.Wait(1.5f);
 		Assert.Equal("50/50", rooms[3].onlinePlayersText.text);
 		Assert.True(rooms[3].roomFull.activeSelf);
@@ -97,7 +98,7 @@ public class OnlineTests
 		p.Do("call GameGUI.SelectCards 3");
 		Assert.Equal(tickets - 8, Play.Player.tickets);
 
-		p.Do("call PhotonServerStandIn.DropConnection DisconnectByServerTimeout");
+		PhotonServerStandIn.DropConnection(DisconnectCause.DisconnectByServerTimeout);
 		p.Wait(0.2f);
 		GameGUI gui = Play.Get<GameGUI>();
 		Assert.True(gui.m_OnlineMessagesGUI.serverError.activeInHierarchy);
@@ -173,8 +174,9 @@ public class OnlineTests
 		Play p = Play.AtMainMenu();
 		p.EnterRoom(0);
 		for (int i = 1; i < level; i++)
-			p.Do("call PlayerController.AddXP 1000 true");
-		p.Do("call PlayerController.SetNewPlayerName Ana", "call GameGUI.onSkipTutorial");
+			Play.Controller.AddXP(1000, true);
+		Play.Controller.SetNewPlayerName("Ana");
+		p.Do("call GameGUI.onSkipTutorial");
 		p.WaitFor(() => Application.loadedLevelName == "MainMenu", 10);
 		p.Wait(1.5f);
 		Assert.True(PlayerController.online);
@@ -211,7 +213,7 @@ public class OnlineTests
 		for (int c = 0; c < cards.Length; c++)
 			for (int i = 0; i < cards[c].numbers.Count; i++)
 				if (!cards[c].isDaub[i] && !cards[c].isDisabled[i] && called.Contains(cards[c].numbers[i]))
-					p.Do("call GameGUI.m_Room75.cards[" + c + "].OnCellClick " + i);
+					p.Do("call CardGUI[" + c + "].OnCellClick " + i);
 		GameState state = Room.GetGameState();
 		GameCallType type = state == GameState.ToLine ? GameCallType.Line : state == GameState.ToDoubleLine ? GameCallType.DoubleLine : GameCallType.Bingo;
 		if (state != GameState.ToLine && state != GameState.ToDoubleLine && state != GameState.ToBingo)
@@ -219,7 +221,7 @@ public class OnlineTests
 		for (int c = 0; c < cards.Length; c++)
 			if (cards[c].Cells2Call(type) == 0)
 			{
-				p.Do("call GameGUI.m_Room75.cards[" + c + "].OnCall");
+				p.Do("call CardGUI[" + c + "].OnCall");
 				return;
 			}
 	}

@@ -113,7 +113,7 @@ public class Play
 	public void LevelUpTo(int level)
 	{
 		while (Controller.GetLevel() < level)
-			Do("call PlayerController.AddXP " + (Controller.GetLevelXP() + 1) + " true");
+			Controller.AddXP(Controller.GetLevelXP() + 1, true);
 	}
 
 	/// <summary>Enters a room of the config from the main menu.</summary>

@@ -181,7 +181,7 @@ public class ProfileTests
 		Rename(play, "Alice");
 		string bob = OtherPlayer(play, "Bob", 500, 40);
 		OtherPlayer(play, "Eve", 300, 0);
-		play.Do("call BackendController.AddFriend " + bob + " null");
+		BackendController.AddFriend(bob, null);
 		play.Wait(0.5f);
 
 		play.Do("call EconomicGUI.OpenPanelLeaderboards");
@@ -214,7 +214,8 @@ public class ProfileTests
 	{
 		Play play = Play.AtMainMenu();
 		string bob = OtherPlayer(play, "Bob", 0, 0);
-		play.Do("call BackendController.AddFriend " + bob + " null", "call EconomicGUI.OpenPanelFriends");
+		BackendController.AddFriend(bob, null);
+		play.Do("call EconomicGUI.OpenPanelFriends");
 		play.Wait(1);
 		string[] names = UnityEngine.Object.FindObjectsOfType<FriendItemGUI>().Select(f => f.playerNameText.text).ToArray();
 		Assert.Equal(new[] { "Bob" }.Concat(Info.Bots.Where(b => b.level <= 1).Select(b => b.botName)), names);
@@ -288,7 +289,8 @@ public class ProfileTests
 		play.Do("call EconomicGUI.OnFacebookInvite");
 		play.Wait(0.5f);
 		// The three invited friends complete the invite objective once it is open (level 2).
-		play.Do("call PlayerController.AddXP 1000 true", "call RewardedActionsController.CheckRewardedActions");
+		Play.Controller.AddXP(1000, true);
+		Play.Get<RewardedActionsController>().CheckRewardedActions();
 		Assert.Equal(ActionState.Done, Play.Controller.GetRewardedAction("obj.invitefacebookfriends"));
 
 		// Linked: the next start logs in with Facebook into the same account.

@@ -51,7 +51,7 @@ public class RoomTests
 	public void WithoutEnergyNothingIsBoostedAndTheEnergyShopOpens()
 	{
 		Play p = OfflineGame(0);
-		p.Do("call PlayerController.SpendEnergy 10");
+		Play.Controller.SpendEnergy(10);
 		Booster drawn = DrawBooster(p);
 		int before = Marks(Card(0), drawn.type);
 		p.Do("call BoostersGUI.OnBoostCards");
@@ -65,7 +65,7 @@ public class RoomTests
 	public void OneEnergyBoostsOneCardOnly()
 	{
 		Play p = OfflineGame(1);
-		p.Do("call PlayerController.SpendEnergy 9");
+		Play.Controller.SpendEnergy(9);
 		Booster drawn = DrawBooster(p);
 		int before0 = Marks(Card(0), drawn.type), before1 = Marks(Card(1), drawn.type);
 		p.Do("call BoostersGUI.OnBoostCards");
@@ -101,12 +101,12 @@ public class RoomTests
 		PhotonServerStandIn.AddRemotePlayer("ann", "Ann", 1, 5);
 		p.Wait(0.2f);
 		p.Do("call SocialChatGUI.OnRequestPrivateChat " + Line(p, "Ann has entered"));
-		p.Do("call PhotonServerStandIn.RemoteRPC ann RPCResponsePrivateChat true");
+		PhotonServerStandIn.RemoteRPC("ann", "RPCResponsePrivateChat", "true");
 		p.Wait(0.2f);
 		Assert.Equal("@Ann", Play.Get<SocialChatGUI>().privateChatText.text);
 
-		p.Do("set SocialChatGUI.messageInputField.text \"hi Ann\"", "call SocialChatGUI.OnSendMessage", "call SocialChatGUI.OnSendSticker 2",
-			"call PhotonServerStandIn.RemoteRPC ann RPCPrivateChatMessage \"hello Max\"");
+		p.Do("set SocialChatGUI.messageInputField.text \"hi Ann\"", "call SocialChatGUI.OnSendMessage", "call SocialChatGUI.OnSendSticker 2");
+		PhotonServerStandIn.RemoteRPC("ann", "RPCPrivateChatMessage", "hello Max");
 		p.Wait(0.2f);
 		string screen = p.Show();
 		Assert.Contains("\"@Ann Max: hi Ann\"", screen);
@@ -128,9 +128,9 @@ public class RoomTests
 		PhotonServerStandIn.AddRemotePlayer("bob", "Bob", 2, 7);
 		PhotonServerStandIn.AddRemotePlayer("ann", "Ann", 1, 5);
 		p.Wait(0.2f);
-		p.Do("call PhotonServerStandIn.RemoteRPC bob RPCRequestPrivateChat null");
+		PhotonServerStandIn.RemoteRPC("bob", "RPCRequestPrivateChat", null);
 		p.Wait(0.2f);
-		p.Do("call SocialChatGUI.OnAnswerPrivateChat " + Line(p, "Bob wants to chat") + " true",
+		p.Do("call SocialChatGUI.OnAcceptPrivateChat " + Line(p, "Bob wants to chat"),
 			"set SocialChatGUI.messageInputField.text \"secret\"", "call SocialChatGUI.OnSendMessage");
 
 		Assert.Contains("RPCPrivateChatMessage " + Play.Controller.GetPlayerId() + " secret", PhotonServerStandIn.Received("bob"));
@@ -183,7 +183,8 @@ public class RoomTests
 		PhotonServerStandIn.AddRemotePlayer("bob", "Bob", 2, 7).SetCustomProperties(new Hashtable { ["pd"] = 2 });
 		PhotonServerStandIn.AddRemotePlayer("ann", "Ann", 1, 5).SetCustomProperties(new Hashtable { ["pb"] = 1 });
 		p.Wait(0.2f);
-		p.Do("call GameGUI.SelectCards 0", "call PhotonServerStandIn.RemoteRPC ann RPCRanking 3");
+		p.Do("call GameGUI.SelectCards 0");
+		PhotonServerStandIn.RemoteRPC("ann", "RPCRanking", "3");
 		p.Wait(0.2f);
 
 		RankingGUI ranking = Play.Get<RankingGUI>();
@@ -214,7 +215,7 @@ public class RoomTests
 	// Levels up to the first online room (level 4) as "Max" and enters it.
 	static Play OnlineRoom(Play p)
 	{
-		p.Do("call PlayerController.SetNewPlayerName Max");
+		Play.Controller.SetNewPlayerName("Max");
 		p.LevelUpTo(Info().Rooms[3].level);
 		p.EnterRoom(3);
 		p.WaitFor(() => PhotonNetwork.room != null, 10);
@@ -241,7 +242,7 @@ public class RoomTests
 		Card card = Room.GetCard(0);
 		for (int cell = 0; cell < card.numbers.Count; cell++)
 			if (!card.isDaub[cell] && Room.GetBallsCalled().Contains(card.numbers[cell]))
-				p.Do("call GameGUI.m_Room75.cards[0].OnCellClick " + cell);
+				p.Do("call CardGUI.OnCellClick " + cell);
 	}
 
 	static int Line(Play p, string text)

@@ -115,7 +115,7 @@ public class RulesTests
 
 		play.WaitFor(() => Room.GetGameState() == GameState.ToLine, 20);
 		Assert.Empty(Room.GetBallsCalled());
-		play.Do("call GameGUI.m_Room75.cards[0].OnCall");
+		play.Do("call CardGUI[0].OnCall");
 		Assert.False(Room.CallLine(1));
 		Assert.Equal(GameState.ToLine, Room.GetGameState());
 		Assert.Equal("", Room.GetGameWinners().line);
@@ -124,7 +124,7 @@ public class RulesTests
 		int card = WaitForPrize(play, GameState.ToLine, GameCallType.Line);
 		Assert.False(Room.CallDoubleLine(card));
 		Assert.False(Room.CallBingo(card));
-		play.Do("call GameGUI.m_Room75.cards[" + card + "].OnCall");
+		play.Do("call CardGUI[" + card + "].OnCall");
 		Assert.Equal(GameState.Line, Room.GetGameState());
 		Assert.Equal(me, Room.GetGameWinners().line);
 		Assert.True(Room.GetCard(card).isLine);
@@ -145,12 +145,12 @@ public class RulesTests
 	static int PlayToBingo(Play play, out int jackpot)
 	{
 		play.Do("call GameGUI.SelectCards 1");
-		play.Do("call GameGUI.m_Room75.cards[" + WaitForPrize(play, GameState.ToLine, GameCallType.Line) + "].OnCall");
-		play.Do("call GameGUI.m_Room75.cards[" + WaitForPrize(play, GameState.ToDoubleLine, GameCallType.DoubleLine) + "].OnCall");
+		play.Do("call CardGUI[" + WaitForPrize(play, GameState.ToLine, GameCallType.Line) + "].OnCall");
+		play.Do("call CardGUI[" + WaitForPrize(play, GameState.ToDoubleLine, GameCallType.DoubleLine) + "].OnCall");
 		int card = WaitForPrize(play, GameState.ToBingo, GameCallType.Bingo);
 		int coins = Room.GetGameResult().coins;
 		jackpot = Room.GetCoinsRewards()[GameCallType.Jackpot];
-		play.Do("call GameGUI.m_Room75.cards[" + card + "].OnCall");
+		play.Do("call CardGUI[" + card + "].OnCall");
 		Assert.Equal(GameState.Bingo, Room.GetGameState());
 		Assert.Equal(Play.Controller.GetPlayerId(), Room.GetGameWinners().bingo);
 		int won = Room.GetGameResult().coins - coins;

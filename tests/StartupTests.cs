@@ -1,8 +1,11 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using Appcoins.Purchasing;
 using PlayFab;
 using UnityEngine;
 using Xunit;
 
-// Issues 6 and 7: the two programs' starts, the start-up (consent, login, saved player) and the main menu.
+// The two programs' starts, the start-up (consent, login, saved player), the main menu and the start's commands.
 public class StartupTests
 {
 	[Fact]
@@ -50,7 +53,7 @@ public class StartupTests
 		play.WaitFor(() => Application.loadedLevelName == "MainMenu", 20);
 		string id = Play.Player.playerId;
 		Assert.Equal(BackendController.PlayFabId, id);
-		play.Do("call PlayerController.SpendCoins 10");
+		Play.Controller.SpendCoins(10);
 
 		play.Start("Loading");
 		// No question this time: the saved player logs in by itself.
@@ -142,5 +145,22 @@ public class StartupTests
 		Assert.Equal("Loading", Application.loadedLevelName);
 		Assert.True(Play.Get<Loading>().m_BannedPopup.activeSelf);
 		Assert.False(BackendController.IsLoggedIn());
+	}
+
+	[Fact]
+	public void TheStartsCommandsDoOnlyWhatAClickTypingOrTheInspectorDoes()
+	{
+		Play play = Play.AtMainMenu();
+		play.Do("call EconomicGUI.OnBuyTickets 1");
+		StringWriter output = new StringWriter();
+		Commands commands = new Commands(output);
+		commands.Run("call Purchaser.CompletePendingPurchaseForTest");   // not a component
+		commands.Run("call PlayerController.BuyCoins coins.pack4 USD 0");   // more than one argument
+		commands.Run("call PlayerController.GetLevel");   // returns a value
+		commands.Run("set PlayerController.Player.coins 999999");   // a property, not a public field
+		Assert.Equal(4, Regex.Matches(output.ToString(), "^error: ", RegexOptions.Multiline).Count);
+		Assert.Equal(30, Play.Controller.GetTickets());
+		Assert.Equal(100, Play.Controller.GetCoins());
+		Assert.True(Purchaser.CompletePendingPurchaseForTest());   // the purchase was still unpaid
 	}
 }

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 
+// The test control below is reachable from the tests' assembly alone, never from the start.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace Appcoins.Purchasing
 {
 	public enum AppcoinsProductType { CONSUMABLE }
@@ -66,7 +69,7 @@ namespace Appcoins.Purchasing
 		}
 
 		// For tests only: pays the pending purchase, so its listeners get onPurchaseSuccess. False when none is pending.
-		public static bool CompletePendingPurchaseForTest()
+		internal static bool CompletePendingPurchaseForTest()
 		{
 			if (pendingProduct == null) return false;
 			Purchaser purchaser = pendingPurchaser;
