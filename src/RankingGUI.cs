@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The players in the room, in PlayerInRoom order, with the cells each still has to call for the
-/// current prize. A row's player can be added as a friend or reported.
+/// current prize.
 /// </summary>
 public class RankingGUI : MonoBehaviour, IRoomReceiver
 {
@@ -45,20 +45,6 @@ public class RankingGUI : MonoBehaviour, IRoomReceiver
 	{
 		m_Ranking = new Dictionary<string, int> (ranking);
 		UpdateRanking ();
-	}
-
-	public void OnAddFriend(int row)
-	{
-		string playerId = m_Players[row].playerId;
-		if (!BackendController.IsFriend (playerId)) {
-			BackendController.AddFriend (playerId, null);
-		}
-		SoundController.Instance.Play_SoundClick ();
-	}
-
-	public void OnReportPlayer(int row)
-	{
-		FindObjectOfType<GameGUI> ().OpenReportPlayer (m_Players[row].playerId);
 	}
 
 	/// <summary>

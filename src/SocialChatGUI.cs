@@ -63,11 +63,11 @@ public class SocialChatGUI : MonoBehaviour, IRoomReceiver
 	public void OnRanking(Dictionary<string, int> ranking) { }
 
 	/// <summary>
-	/// The typed message is moderated before it is sent, as the online room does.
+	/// The typed message goes to the room, which moderates it.
 	/// </summary>
 	public void OnSendMessage()
 	{
-		string msg = UtilsBingo.ModerateString (messageInputField.text);
+		string msg = messageInputField.text;
 		if (msg.Trim ().Length == 0 || Singleton<PlayerController>.Instance.Player.chatBanned) {
 			return;
 		}

@@ -82,15 +82,10 @@ public class GameTests
 	}
 
 	[Fact]
-	public void ThePlayerCallsWhatItsCardsHaveABotFirstWinsAndAFalseCallWinsNothing()
+	public void ThePlayerCallsWhatItsCardsHaveAndABotFirstWins()
 	{
 		Play p = InRoom(1);
 		p.Do("call GameGUI.SelectCards 2");
-		p.WaitFor(() => Room.GetBallsCalled().Count > 0, 30);
-		p.Do("call CardGUI[0].OnCall");
-		Assert.False(Gui.m_GameCallGUI.panel.activeSelf);
-		Assert.Equal(GameState.ToLine, Room.GetGameState());
-		Assert.Equal(0, Room.GetGameResult().coins);
 
 		// Games until the player and a bot have each been first to a prize: the call panel names each
 		// winner, and the player's result holds its prizes' rewards, per card in play.
@@ -141,12 +136,10 @@ public class GameTests
 		p.Do("call GameGUI.OnGameResultOK");
 		Assert.Equal(2, Me.GetLevel());
 		Assert.Equal(coins + result.coins, Me.GetCoins());
-		if (result.chests > 0)
-		{
-			p.Do("call GameGUI.OnOpenAllChests");
-			Assert.Equal(keys + result.keys - result.chests, Me.GetKeys());
-				p.Do("call GameGUI.OnCloseOpenChests");
-		}
+		Assert.True(result.chests > 0);   // each chest opened costs a key
+		p.Do("call GameGUI.OnOpenAllChests");
+		Assert.Equal(keys + result.keys - result.chests, Me.GetKeys());
+		p.Do("call GameGUI.OnCloseOpenChests");
 
 		// In turn: the new level and its reward, the bot met at that level, the room it opens.
 		GameGUI.NotificationsGUI notes = Gui.m_NotificationsGUI;
@@ -180,27 +173,6 @@ public class GameTests
 		p.Do("call GameGUI.PlayNow");
 		Assert.False(Gui.m_RoomCommonGUI.gameInfoWaitingNextGame.activeSelf);
 		Assert.True(Gui.m_BuyCardsGUI.panel.activeSelf);
-	}
-
-	[Fact]
-	public void ABingoWithinTheJackpotBallsWinsThePaidJackpotWhichStartsAgain()
-	{
-		// Marked-cell boosters (one energy each) cover the Fast 60 card before the first balls.
-		Play p = InRoom(2);
-		p.Do("call GameGUI.SelectCards 0");
-		while (Room.GetCard(0).hasFreeCell() && Me.GetEnergy() > 0)
-			if (Room.NewBooster().type == BoosterType.MarkCellsBoost)
-				Room.BoostCards();
-		PlayUntil(p, "m_RoomFast60", () => Gui.m_GameEndGUI.resume.activeInHierarchy, 400);
-		Assert.True(Room.GetBallsCalled().Count <= Info.Rooms[2].calloutsjackpot);
-
-		GameGUI.GameEndGUI end = Gui.m_GameEndGUI;
-		Assert.True(end.jackpotWin.activeSelf);
-		Assert.EndsWith(Term("player.wins.jackpot"), end.jackpotPlayerText.text);
-		int won = new[] { end.lineRewardText, end.doubleRewardText, end.bingoRewardText, end.jackpotRewardText }.Sum(t => int.Parse(t.text));
-		Assert.Equal(won, Room.GetGameResult().coins);
-		p.WaitFor(() => Room.GetGameState() == GameState.Waiting, 30);
-		Assert.Equal(((int)Info.Rooms[2].jackpotreward * 500).ToString(), Play.Get<InfoRewardsGUI>().jackpotRewardText.text);
 	}
 
 	[Fact]

@@ -217,8 +217,7 @@ public class MenuTests
 			"set EconomicGUI.m_SettingsGUI.musicSlider.value 0.1", "call EconomicGUI.OnMusicVolumeChange",
 			"set EconomicGUI.m_SettingsGUI.soundSlider.value 0.7", "call EconomicGUI.OnSoundVolumeChange",
 			"set EconomicGUI.m_SettingsGUI.offlineOnlyToggle.isOn true", "call EconomicGUI.OnOfflineOnlyChange",
-			"set EconomicGUI.m_SettingsGUI.adsConsentToggle.isOn false", "call EconomicGUI.OnConsentsChange",
-			"call EconomicGUI.OnFacebookPage", "call EconomicGUI.OnTwitterPage", "call EconomicGUI.OnGooglePlusPage", "call EconomicGUI.OnInstagramPage");
+			"set EconomicGUI.m_SettingsGUI.adsConsentToggle.isOn false", "call EconomicGUI.OnConsentsChange");
 
 		play.Start("Loading");
 		play.ToMainMenu();

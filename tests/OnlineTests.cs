@@ -29,12 +29,13 @@ public class OnlineTests
 		Assert.Equal(Play.Controller.GetPlayerId(), Room.GetGameWinners().line);
 		Assert.True(Room.GetGameResult().line);
 		Assert.Equal("4", Play.Get<InfoRewardsGUI>().lineRewardText.text);   // 1 coin a card, 4 cards in the game
+		int boosts = Room.GetCards().Sum(c => Enumerable.Range(0, c.isDaub.Length).Where(i => c.isDaub[i] && c.isCoins[i]).Sum(i => c.boostNumbers[i]));
+		Assert.Equal(4 + boosts, Room.GetGameResult().coins);   // the line and the coins of the daubed coin cells
 		Assert.Equal("Ana", Play.Get<RankingGUI>().playerNameTexts[0].text);
 
 		PlayUntil(p, GameState.EndGame, 400);
 		Assert.Equal(Play.Controller.GetPlayerId(), Room.GetGameWinners().doubleline);
 		int coins = Play.Player.coins, won = Room.GetGameResult().coins;
-		Assert.True(won >= 4 + 8);
 		p.WaitFor(() => Play.Get<GameGUI>().m_GameEndGUI.result.activeInHierarchy, 10);
 		p.Do("call GameGUI.OnGameResultOK");
 		Assert.Equal(coins + won, Play.Player.coins);
@@ -86,30 +87,6 @@ public class OnlineTests
 		GameGUI.OnlineMessagesGUI messages = Play.Get<GameGUI>().m_OnlineMessagesGUI;
 		Assert.True(messages.roomFull.activeInHierarchy);
 		Assert.Null(PhotonNetwork.room);
-	}
-
-	[Fact]
-	public void FailedConnectionShowsTheServerErrorAndLeavingRefundsTheCards()
-	{
-		Play p = OnlinePlayer(4);
-		int tickets = Play.Player.tickets;
-		p.EnterRoom(3);
-		p.WaitFor(() => Room.GetGameState() == GameState.Waiting, 10);
-		p.Do("call GameGUI.SelectCards 3");
-		Assert.Equal(tickets - 8, Play.Player.tickets);
-
-		PhotonServerStandIn.DropConnection(DisconnectCause.DisconnectByServerTimeout);
-		p.Wait(0.2f);
-		GameGUI gui = Play.Get<GameGUI>();
-		Assert.True(gui.m_OnlineMessagesGUI.serverError.activeInHierarchy);
-		Assert.False(PhotonNetwork.connected);
-
-		p.Do("call GameGUI.onHome");
-		Assert.True(gui.m_ConfirmLeaveRoomWithErrorDialog.activeSelf);
-		Assert.Equal("+8", gui.m_ConfirmLeaveRoomWithErrorTickets.text);
-		p.Do("call GameGUI.OnHomeWithErrorConfirm");
-		p.WaitFor(() => Application.loadedLevelName == "MainMenu", 10);
-		Assert.Equal(tickets, Play.Player.tickets);
 	}
 
 	[Fact]

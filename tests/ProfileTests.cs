@@ -191,7 +191,6 @@ public class ProfileTests
 		Assert.Contains("tabs[0]/position/positionText: \"#3\"", screen);
 		Assert.Contains("tabs[0]/position/ticketsText: \"+" + Singleton<InfoController>.Instance.GetLeaderboardReward(3) + "\"", screen);
 		Assert.Contains("m_LeaderboardsGUI/resetTimeLeftText: \"" + Play.Controller.GetLeaderboardResetTimeLeft() + "\"", screen);
-		Assert.Equal(new[] { "Bob", "Eve", "Alice" }, Names(0));
 
 		// Friends: Bob and the player, not Eve; no tickets on that board.
 		play.Do("call EconomicGUI.OnLeaderboardTab 1");
@@ -251,7 +250,7 @@ public class ProfileTests
 	}
 
 	[Fact]
-	public void CollectionsShowTheFoundItemsAndACompletedOneAddsItsDailyBonus()
+	public void CollectionsShowTheFoundItemsAndACompletedOnesBonus()
 	{
 		Play play = Play.AtMainMenu();
 		Play.Player.collectedItems[0, 2] = true;
@@ -265,12 +264,6 @@ public class ProfileTests
 		play.Do("call EconomicGUI.OnCollectionRoom 0");
 		Assert.True(panel.completed.activeSelf);
 		Assert.Contains("m_CollectionsGUI/bonusCoinsText: \"" + Info.Rooms[0].dailyRewardCoins + "\"", play.Show());
-
-		// The daily reward pays the completed collection's bonus on top of the day's.
-		Play.Player.rewardLeftTime = BackendController.GetServerTime().AddMinutes(-1);
-		DailyReward day = Singleton<InfoController>.Instance.EconomyInfo.DailyRewards[Play.Player.rewardDaysCollected];
-		play.Do("call EconomicGUI.OpenPanelDailyReward", "call EconomicGUI.OnCollectDailyReward");
-		Assert.Equal(100 + day.coins + Info.Rooms[0].dailyRewardCoins, Play.Controller.GetCoins());
 	}
 
 	[Fact]

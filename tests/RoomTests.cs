@@ -166,8 +166,7 @@ public class RoomTests
 		p.Wait(0.2f);
 		Assert.Contains(ann, BackendController.GetFriendIds());
 
-		int row = Play.Get<RankingGUI>().playerNameTexts.ToList().FindIndex(t => t.text == "Ann");
-		p.Do("call RankingGUI.OnReportPlayer " + row);
+		p.Do("call SocialChatGUI.OnReportPlayer " + Line(p, "Ann has entered"));
 		GameGUI.ReportPlayerGUI report = Play.Get<GameGUI>().m_ReportPlayerGUI;
 		Assert.Equal("Ann", report.player.text);
 		p.Do("set GameGUI.m_ReportPlayerGUI.comment.text \"rude\"", "call GameGUI.OnCommentChange", "call GameGUI.OnReportPlayer");
