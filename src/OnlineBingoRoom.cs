@@ -294,8 +294,8 @@ public abstract class OnlineBingoRoom<T> : BingoRoom<T> where T : MonoBehaviour 
         // cancelled before the UI is told.
         _PhotonManager.LeaveRoom();
         base.LeaveRoom(playerId);
-        CancelInvoke("WaitToStartLoop");
-        CancelInvoke("BallsCallOutLoop");
+        _PhotonManager.CancelInvoke("WaitToStartLoop");
+        _PhotonManager.CancelInvoke("BallsCallOutLoop");
 
         roomBroadcaster.BroadcastGameChatMessage(ChatMessage.BuildPlayerLeaveRoomChatMessage(playerId), null);
         roomBroadcaster.BroadcastGameState(GameState.ExitRoom, playerId);

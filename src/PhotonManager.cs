@@ -102,7 +102,7 @@ public class PhotonManager : Photon.MonoBehaviour
             }
             else
             {
-                if (Application.loadedLevelName.Equals("Game"))
+                if (Application.loadedLevelName.Equals("Game") || Application.loadedLevelName.Equals("Admin"))
                 {
                     JoinRoom();
                 }
@@ -1105,6 +1105,8 @@ public class PhotonManager : Photon.MonoBehaviour
     {
         PassMaster();
         CancelInvoke("RoomMasterWatcher");
+        roomProperties = null;
+        _GameState = GameState.Empty;
 
         PhotonNetwork.LeaveRoom(true);
     }

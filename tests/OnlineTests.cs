@@ -167,6 +167,27 @@ public class OnlineTests
 		Assert.True(admin.m_SelectRoomPanel.activeSelf);
 	}
 
+	[Fact]
+	public void OperatorLeavesARoomAndHostsAnother()
+	{
+		Play p = new Play("Admin");
+		AdminGUI admin = Play.Get<AdminGUI>();
+		p.WaitFor(() => admin.m_GroupPanel.activeSelf, 10);
+		p.Do("call AdminGUI.SelectGroup 0", "call AdminGUI.SelectRoom 3");
+		PhotonManager photon = Play.Get<PhotonManager>();
+		p.WaitFor(() => photon.BallsCalled.Count == 1, 30);
+		GameInfoAdmin info = Play.Get<GameInfoAdmin>();
+		p.Do("call AdminGUI.OnLeaveRoom");
+		p.Wait(10);
+		Assert.Null(PhotonNetwork.room);
+		Assert.Single(photon.BallsCalled);
+
+		p.Do("call AdminGUI.SelectRoom 4");
+		p.WaitFor(() => info.m_BallsCalledText.text == "2", 40);   // room75b stopped at 1
+		Assert.Equal("room90b", PhotonNetwork.room.name);
+		Assert.Equal("ToLine", info.m_GameStateText.text);
+	}
+
 	// A player past the tutorial (skipped in its first game) at the given level, back at the main menu.
 	static Play OnlinePlayer(int level)
 	{
