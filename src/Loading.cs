@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Start-up screen: loads the config, makes the player sane, asks for the consents on the first
-/// run, logs in to the backend (Facebook or device id) and then opens the main menu.
+/// Start-up screen: loads the config, asks for the consents on the first run, logs in to the
+/// backend (Facebook or device id), makes the chosen player sane and then opens the main menu.
 /// </summary>
 public class Loading : MonoBehaviour
 {
@@ -62,13 +62,15 @@ public class Loading : MonoBehaviour
 			if (loginDone) {
 				wait2login = false;
 				m_Slider.value = 1;
+				Singleton<PlayerController>.Instance.SanePlayer ();
+				Singleton<PlayerController>.Instance.SetLocale (UtilsBingo.GetLocaleInt ());	// saves the sane player
 				Application.LoadLevel ("MainMenu");
 			}
 		}
 	}
 
 	/// <summary>
-	/// The loaded config may carry a new online version, and the player is made sane against it.
+	/// The loaded config may carry a new online version.
 	/// </summary>
 	void OnInfoLoaded()
 	{
@@ -79,7 +81,6 @@ public class Loading : MonoBehaviour
 		}
 
 		PlayerController.online = !Singleton<PlayerController>.Instance.Player.offlineOnly;
-		Singleton<PlayerController>.Instance.SanePlayer ();
 
 		if (Singleton<PlayerController>.Instance.AskForGDPRConsents ()) {
 			m_AdsConsentToggle.isOn = Singleton<PlayerController>.Instance.Player.gdprAdsConsent;
@@ -111,7 +112,7 @@ public class Loading : MonoBehaviour
 		Debug.Log ("[Loading 4] Login");
 		if (!string.IsNullOrEmpty (Singleton<PlayerController>.Instance.Player.fbId)) {
 			OnFacebookLogin ();
-		} else if ((Singleton<PlayerController>.Instance.IsNewPlayer () && Singleton<PlayerController>.Instance.Player.timesPlayed <= 1) || BackendController.IsLoggedIn ()) {
+		} else if ((Singleton<PlayerController>.Instance.IsNewPlayer () && Singleton<PlayerController>.Instance.Player.timesPlayed < 1) || BackendController.IsLoggedIn ()) {
 			m_LoginPopup.SetActive (true);
 		} else {
 			OnGuestLogin ();
@@ -137,7 +138,11 @@ public class Loading : MonoBehaviour
 	{
 		Debug.Log ("[Loading 7] Backend login with Facebook");
 		wait2login = true;
-		BackendController.LoginWithFacebook (FacebookController.GetCurrentAccessToken (), OnLogin, OnLoginError);
+		if (BackendController.IsLoggedIn ()) {
+			BackendController.LinkFacebookAccount (FacebookController.GetCurrentAccessToken (), () => BackendController.UpdateUserDisplayName (OnLogin));
+		} else {
+			BackendController.LoginWithFacebook (FacebookController.GetCurrentAccessToken (), OnLogin, OnLoginError);
+		}
 	}
 
 	void OnFacebookCancel()

@@ -80,7 +80,7 @@ public class RoomTests
 	public void ChatShowsTheRoomsNewsAndTheModeratedMessagesAndStickers()
 	{
 		Play p = OfflineGame(0);
-		string me = Play.Controller.GetPlayerId();
+		string me = Play.Controller.GetPlayerName();   // a guest's: none
 		p.Do("set SocialChatGUI.messageInputField.text \"what the fuck\"", "call SocialChatGUI.OnSendMessage", "call SocialChatGUI.OnSendSticker 3");
 		string screen = p.Show();
 		Assert.Contains("Lucy has entered the room", screen);
@@ -146,7 +146,7 @@ public class RoomTests
 			"set SocialChatGUI.messageInputField.text \"anyone?\"", "call SocialChatGUI.OnSendMessage");
 		string screen = p.Show();
 		Assert.Contains("\"@Lucy Lucy declined the private chat\"", screen);
-		Assert.Contains("\"" + Play.Controller.GetPlayerId() + ": anyone?\"", screen);
+		Assert.Contains("\"" + Play.Controller.GetPlayerName() + ": anyone?\"", screen);
 		Assert.Equal(0, Play.Player.totalPrivateChatMessages);
 	}
 

@@ -2,7 +2,7 @@ using PlayFab;
 using UnityEngine;
 using Xunit;
 
-// Issues 6 and 7: the two programs' starts, the start-up (consent, login, saved player) and the main menu.
+// Issues 6, 7 and 17: the two programs' starts, the start-up (consent, login, saved player) and the main menu.
 public class StartupTests
 {
 	[Fact]
@@ -73,6 +73,46 @@ public class StartupTests
 		Assert.True(BackendController.IsLoggedIn());
 		Assert.True(PlayerController.online);
 		Assert.Contains("m_ProfileGUI/playerNameText: \"Sam\"", play.Show());
+	}
+
+	[Fact]
+	public void AMissedDayRestartsTheDailyRewardAndTheStartIsCounted()
+	{
+		Play play = Play.AtMainMenu();
+		// The saved backend copy: two days collected, then a day missed (the reward was due 36 h ago).
+		Play.Player.rewardDaysCollected = 2;
+		Play.Player.rewardLeftTime = BackendController.GetServerTime().AddHours(-36);
+		BackendController.UpdatePlayerIfNedeed();
+		play.Wait(1);
+
+		play.Start("Loading");
+		play.WaitFor(() => Application.loadedLevelName == "MainMenu", 20);
+		play.Do("call EconomicGUI.OpenPanelDailyReward");
+		play.Wait(1.1f);
+		Assert.Equal(0, Play.Player.rewardDaysCollected);
+		Assert.Contains("m_DailyRewardGUI/coinsText: \"20\"", play.Show());
+		Assert.Equal(2, Play.Player.timesPlayed);
+	}
+
+	[Fact]
+	public void FacebookObjectiveLinksFacebookToTheGuestsAccount()
+	{
+		Play play = Play.AtMainMenu();
+		string id = Play.Player.playerId;
+		play.Do("call EconomicGUI.OpenPanelObjectives");
+		play.Wait(1);
+		play.Do("call ObjectiveGUI[3].OnDoIt");   // "Log in with Facebook"
+		play.WaitFor(() => Play.Get<Loading>() != null && Play.Get<Loading>().m_LoginPopup.activeSelf, 10);
+		play.Do("call Loading.OnFacebookLogin");
+		play.WaitFor(() => Application.loadedLevelName == "MainMenu", 20);
+		play.Do("call EconomicGUI.OpenPanelLeaderboards");
+		play.Wait(2);
+		Assert.Equal(id, BackendController.PlayFabId);
+		Assert.Equal("100000000000001", Play.Player.fbId);
+		// One account on the global board, under the Facebook name.
+		string screen = play.Show();
+		Assert.Single(screen.Split('\n'), line => line.Contains("tabs[0]/content/LeaderboardItem(Clone)/playerNameText"));
+		Assert.Contains("tabs[0]/content/LeaderboardItem(Clone)/playerNameText: \"Sam\"", screen);
 	}
 
 	[Fact]
