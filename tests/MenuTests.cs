@@ -230,9 +230,22 @@ public class MenuTests
 		Assert.Contains("m_SettingsGUI/languageDropdown: dropdown 1", screen);
 		Assert.Contains("m_SettingsGUI/adsConsentToggle: toggle off", screen);
 		Assert.Equal("1", Play.Player.locale);
-		// Online rooms are then played offline.
+		// Online rooms are then played offline (shown in the chosen Spanish).
 		Assert.False(PlayerController.online);
-		Assert.Contains("Room3/onlineText: \"Offline\"", screen);
+		Assert.Contains("Room3/onlineText: \"Sin conexión\"", screen);
+	}
+
+	[Fact]
+	public void ChoosingALanguageChangesTheTextsTheGameShows()
+	{
+		Play play = Play.AtMainMenu();
+		Assert.Contains("Room0/onlineText: \"Offline\"", play.Show());
+		play.Do("call EconomicGUI.OpenPanelSettings", "set EconomicGUI.m_SettingsGUI.languageDropdown.value 1", "call EconomicGUI.OnLanguageChange");
+		play.ToMainMenu();
+		play.Do("call EconomicGUI.OpenPanelCollections");
+		string screen = play.Show();
+		Assert.Contains("Room0/onlineText: \"Sin conexión\"", screen);
+		Assert.Contains("m_CollectionsGUI/roomNameText: \"Clásico 75\"", screen);
 	}
 
 	// From the menu into room 0 and back, as after a game.

@@ -1,4 +1,5 @@
-// Stand-in for I2 Localization's LocalizationManager: English only, terms read from Resources/I2/Terms.json ({ "term": "text" }).
+// Stand-in for I2 Localization's LocalizationManager: terms read from Resources/I2/Terms.json ({ "term": { "en": "text", "es": "texto" } }),
+// in the current language (English where a term has no text in it).
 using System.Collections.Generic;
 using System.Text.Json;
 using UnityEngine;
@@ -7,7 +8,7 @@ namespace I2.Loc
 {
 	public static class LocalizationManager
 	{
-		static Dictionary<string, string> terms;
+		static Dictionary<string, Dictionary<string, string>> terms;
 
 		// The chosen language is kept in PlayerPrefs, so it stays across starts (English until one is chosen).
 		public static string CurrentLanguageCode
@@ -23,9 +24,10 @@ namespace I2.Loc
 			if (terms == null)
 			{
 				TextAsset file = Resources.Load<TextAsset>("I2/Terms");
-				terms = file == null ? new Dictionary<string, string>() : JsonSerializer.Deserialize<Dictionary<string, string>>(file.text);
+				terms = file == null ? new Dictionary<string, Dictionary<string, string>>() : JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(file.text);
 			}
-			if (Term != null && terms.TryGetValue(Term, out string text)) return text;
+			if (Term != null && terms.TryGetValue(Term, out Dictionary<string, string> texts))
+				return texts.TryGetValue(CurrentLanguageCode, out string text) && !string.IsNullOrEmpty(text) ? text : texts.GetValueOrDefault("en", Term);
 			Debug.LogWarning("Localization: missing term '" + Term + "'");
 			return Term;
 		}
