@@ -153,15 +153,20 @@ public class ProfileTests
 	public void FacebookObjectivesLogInThroughTheStartAndShareTheGame()
 	{
 		Play play = Play.AtMainMenu();
+		string id = Play.Player.playerId;
 		play.Do("call EconomicGUI.OpenPanelObjectives");
 		Assert.False(Row("Share the game on Facebook").doitButton.interactable);
 
-		// The login's button goes back to the start, which offers the Facebook login.
+		// The login's button goes back to the start, which links Facebook to the guest's account.
 		play.Do("call " + Objective("Log in with Facebook") + ".OnDoIt");
 		play.WaitFor(() => Play.Get<Loading>() != null && Play.Get<Loading>().m_LoginPopup.activeSelf, 10);
 		play.Do("call Loading.OnFacebookLogin");
 		play.WaitFor(() => Application.loadedLevelName == "MainMenu", 20);
+		play.Do("call EconomicGUI.OpenPanelLeaderboards");
 		play.Wait(1);
+		Assert.Equal(id, BackendController.PlayFabId);
+		Assert.Equal("100000000000001", Play.Player.fbId);
+		Assert.Single(play.Show().Split('\n'), line => line.Contains("tabs[0]/content/LeaderboardItem(Clone)/playerNameText: \"Sam\""));
 
 		play.Do("call EconomicGUI.OpenPanelObjectives");
 		Assert.True(Row("Log in with Facebook").collectButton.interactable);

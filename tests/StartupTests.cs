@@ -5,7 +5,8 @@ using PlayFab;
 using UnityEngine;
 using Xunit;
 
-// The two programs' starts, the start-up (consent, login, saved player), the main menu and the start's commands.
+// The two programs' starts, the start-up (consent, login, saved player, daily reward, Facebook link), the main menu and
+// the start's commands.
 public class StartupTests
 {
 	[Fact]
@@ -76,6 +77,25 @@ public class StartupTests
 		Assert.True(BackendController.IsLoggedIn());
 		Assert.True(PlayerController.online);
 		Assert.Contains("m_ProfileGUI/playerNameText: \"Sam\"", play.Show());
+	}
+
+	[Fact]
+	public void AMissedDayRestartsTheDailyRewardAndTheStartIsCounted()
+	{
+		Play play = Play.AtMainMenu();
+		// The saved backend copy: two days collected, then a day missed (the reward was due 36 h ago).
+		Play.Player.rewardDaysCollected = 2;
+		Play.Player.rewardLeftTime = BackendController.GetServerTime().AddHours(-36);
+		BackendController.UpdatePlayerIfNedeed();
+		play.Wait(1);
+
+		play.Start("Loading");
+		play.WaitFor(() => Application.loadedLevelName == "MainMenu", 20);
+		play.Do("call EconomicGUI.OpenPanelDailyReward");
+		play.Wait(1.1f);
+		Assert.Equal(0, Play.Player.rewardDaysCollected);
+		Assert.Contains("m_DailyRewardGUI/coinsText: \"20\"", play.Show());
+		Assert.Equal(2, Play.Player.timesPlayed);
 	}
 
 	[Fact]
