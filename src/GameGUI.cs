@@ -258,6 +258,8 @@ public class GameGUI : MonoBehaviour,IRoomReceiver
 
 		m_BuyCardsGUI.noRepeatNumbersToggle.isOn = Singleton<PlayerController>.Instance.Player.noRepeatNumbers;
 		m_BuyCardsGUI.noRepeatNumbersToggle.onValueChanged.AddListener(Singleton<PlayerController>.Instance.SetNoRepeatNumbers);
+		m_BuyCardsGUI.noRepeatNumbersToggle.onValueChanged.AddListener(noRepeat => m_BuyCardsGUI.cardsButtons [3].interactable = ! noRepeat ||
+			Singleton<RoomController>.Instance.GetMaxCarsWithDifferentNumbers() != 3);
 
 		// A negative selected room is clamped to 0, so the lookup and the music index (room + 1)
 		// stay in range.

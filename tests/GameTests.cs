@@ -51,6 +51,18 @@ public class GameTests
 	}
 
 	[Fact]
+	public void SwitchingNoRepeatNumbersInA75RoomTurnsTheFourCardButtonOffAndOn()
+	{
+		Play p = PastTutorial();
+		p.LevelUpTo(3);
+		p.EnterRoom(0);
+		p.Do("set GameGUI.m_BuyCardsGUI.noRepeatNumbersToggle.isOn true");
+		Assert.False(Gui.m_BuyCardsGUI.cardsButtons[3].interactable);
+		p.Do("set GameGUI.m_BuyCardsGUI.noRepeatNumbersToggle.isOn false");
+		Assert.True(Gui.m_BuyCardsGUI.cardsButtons[3].interactable);
+	}
+
+	[Fact]
 	public void WithTooFewTicketsTheTicketsShopOpensAndNoCardIsBought()
 	{
 		Play p = InRoom(0);
