@@ -962,7 +962,10 @@ public class GameGUI : MonoBehaviour,IRoomReceiver
 
 	public void OnGameResultOK()
 	{
-		Singleton<PlayerController>.Instance.CollectGameReward();
+		// In auto-play PlayerAuto has already collected the game at EndGame.
+		if (!Singleton<PlayerController>.Instance.playauto) {
+			Singleton<PlayerController>.Instance.CollectGameReward();
+		}
 
 		UpdatePlayerLevelXP ();
 

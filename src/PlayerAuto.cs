@@ -100,13 +100,15 @@ public class PlayerAuto : MonoBehaviour, IRoomReceiver {
     /// Esperar para dar al botón
     /// </summary>
     IEnumerator OnBallCallOutWait(IList<int> numbers) {
+        int first = ballscalled;
+        ballscalled = numbers.Count;
       
         // myCards is read after the delay, so it holds the cards current at that moment; it is
         // null if none were bought.
         yield return new WaitForSeconds(Random.Range(minT2Action, maxT2Action));
         Card[] myCards = Singleton<RoomController>.Instance.GetCards();
 
-        for(int i = ballscalled; i < numbers.Count; ++i)
+        for(int i = first; i < numbers.Count; ++i)
         {
             int number = numbers[i];
 
@@ -141,9 +143,5 @@ public class PlayerAuto : MonoBehaviour, IRoomReceiver {
                 }
             }
         }
-
-        // Set only after the coroutine finishes. Overlapping coroutines started by rapid call-outs
-        // can read the same start index and mark a number twice.
-        ballscalled = numbers.Count;
     }
 }

@@ -321,10 +321,13 @@ public class GameTests
 		p.WaitFor(() => Room.HasCards(), 20);
 		Assert.Equal(29, Me.GetTickets());
 		p.WaitFor(() => Room.GetGameState() == GameState.EndGame, 400);
-		p.Wait(0.2f);
-		int daubs = Room.GetCards().Sum(c => c.isDaub.Count(d => d));
-		Assert.True(daubs > 0 && daubs * Info.Rooms[0].xpRewardCell <= Play.Player.xp);
+		// Each daubed cell is paid once, and the game is counted once, the result screen included.
+		Card card = Room.GetCard(0);
+		int xp = Enumerable.Range(0, card.isDaub.Length).Where(i => card.isDaub[i]).Sum(i => Info.Rooms[0].xpRewardCell + (card.isXpstars[i] ? card.boostNumbers[i] : 0));
+		Assert.True(xp > 0);
+		Assert.Equal(xp, Play.Player.xp);
 		p.WaitFor(() => Room.GetGameState() == GameState.Waiting && Room.HasCards(), 30);
+		Assert.Equal(1, Play.Player.totalGames);
 		Assert.Equal(28, Me.GetTickets());
 	}
 
