@@ -1601,6 +1601,10 @@ public class GameGUI : MonoBehaviour,IRoomReceiver
 	{
 		m_Loading.SetActive (true);
 		m_Slider.value = 0;
+		// The popups this game has not shown yet are dropped, so they do not reach another game.
+		while (Singleton<NotificationsController>.Instance.IsNotification ()) {
+			Singleton<NotificationsController>.Instance.GetNotification ();
+		}
 		
 		m_Async = Application.LoadLevelAsync("MainMenu");
 		
