@@ -57,6 +57,7 @@ public class BoostersGUI : MonoBehaviour
 		energyCostText.text = numCards.ToString ();
 		energyText.text = Singleton<PlayerController>.Instance.GetEnergy ().ToString ();
 		boosterPopup.SetActive (true);
+		UpdateSteps ();
 
 		SoundController.Instance.Play_SoundClick ();
 	}
@@ -90,6 +91,6 @@ public class BoostersGUI : MonoBehaviour
 		int boosterSteps = Singleton<RoomController>.Instance.GetRoomProperties ().boosterSteps;
 		stepsSlider.value = (float)steps / (float)boosterSteps;
 		stepsText.text = steps + "/" + boosterSteps;
-		newBoosterButton.interactable = steps >= boosterSteps;
+		newBoosterButton.interactable = steps >= boosterSteps && booster == null;
 	}
 }
