@@ -258,6 +258,8 @@ public class GameGUI : MonoBehaviour,IRoomReceiver
 
 		m_BuyCardsGUI.noRepeatNumbersToggle.isOn = Singleton<PlayerController>.Instance.Player.noRepeatNumbers;
 		m_BuyCardsGUI.noRepeatNumbersToggle.onValueChanged.AddListener(Singleton<PlayerController>.Instance.SetNoRepeatNumbers);
+		m_BuyCardsGUI.noRepeatNumbersToggle.onValueChanged.AddListener(noRepeat => m_BuyCardsGUI.cardsButtons [3].interactable = ! noRepeat ||
+			Singleton<RoomController>.Instance.GetMaxCarsWithDifferentNumbers() != 3);
 
 		// A negative selected room is clamped to 0, so the lookup and the music index (room + 1)
 		// stay in range.
@@ -960,7 +962,10 @@ public class GameGUI : MonoBehaviour,IRoomReceiver
 
 	public void OnGameResultOK()
 	{
-		Singleton<PlayerController>.Instance.CollectGameReward();
+		// In auto-play PlayerAuto has already collected the game at EndGame.
+		if (!Singleton<PlayerController>.Instance.playauto) {
+			Singleton<PlayerController>.Instance.CollectGameReward();
+		}
 
 		UpdatePlayerLevelXP ();
 
@@ -1596,6 +1601,10 @@ public class GameGUI : MonoBehaviour,IRoomReceiver
 	{
 		m_Loading.SetActive (true);
 		m_Slider.value = 0;
+		// The popups this game has not shown yet are dropped, so they do not reach another game.
+		while (Singleton<NotificationsController>.Instance.IsNotification ()) {
+			Singleton<NotificationsController>.Instance.GetNotification ();
+		}
 		
 		m_Async = Application.LoadLevelAsync("MainMenu");
 		
