@@ -43,11 +43,11 @@ public class BoostersGUI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Draws a booster once the steps are full and a card still has a free cell.
+	/// Draws a booster once the steps are full and a card still has a free cell; a drawn booster waits to be paid.
 	/// </summary>
 	public void OnNewBooster()
 	{
-		if (steps < Singleton<RoomController>.Instance.GetRoomProperties ().boosterSteps || !Singleton<RoomController>.Instance.HasSpaceInCards ()) {
+		if (booster != null || steps < Singleton<RoomController>.Instance.GetRoomProperties ().boosterSteps || !Singleton<RoomController>.Instance.HasSpaceInCards ()) {
 			return;
 		}
 

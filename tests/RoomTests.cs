@@ -21,6 +21,7 @@ public class RoomTests
 
 		p.Do("call BoostersGUI.OnNewBooster");
 		Assert.True(boosters.boosterPopup.activeSelf);
+		Assert.False(boosters.newBoosterButton.interactable);   // the drawn booster waits to be paid
 		Booster drawn = Info().Boosters.Single(b => b.description == boosters.boosterDescriptionText.text);
 		int before = Marks(Card(0), drawn.type);
 		p.Do("call BoostersGUI.OnBoostCards");
