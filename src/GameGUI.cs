@@ -258,8 +258,7 @@ public class GameGUI : MonoBehaviour,IRoomReceiver
 
 		m_BuyCardsGUI.noRepeatNumbersToggle.isOn = Singleton<PlayerController>.Instance.Player.noRepeatNumbers;
 		m_BuyCardsGUI.noRepeatNumbersToggle.onValueChanged.AddListener(Singleton<PlayerController>.Instance.SetNoRepeatNumbers);
-		m_BuyCardsGUI.noRepeatNumbersToggle.onValueChanged.AddListener(noRepeat => m_BuyCardsGUI.cardsButtons [3].interactable = ! noRepeat ||
-			Singleton<RoomController>.Instance.GetMaxCarsWithDifferentNumbers() != 3);
+		m_BuyCardsGUI.noRepeatNumbersToggle.onValueChanged.AddListener(noRepeat => UpdateFourthBuyButton ());
 
 		// A negative selected room is clamped to 0, so the lookup and the music index (room + 1)
 		// stay in range.
@@ -1461,14 +1460,19 @@ public class GameGUI : MonoBehaviour,IRoomReceiver
 
 		m_PlayerLevelGUI.panel.SetActive(true);
 
-		// The fourth buy button is turned off when the no-repeat-numbers option is on and only 3
-		// cards with different numbers are possible.
-		m_BuyCardsGUI.cardsButtons [3].interactable = ! Singleton<PlayerController>.Instance.Player.noRepeatNumbers ||
-			Singleton<RoomController>.Instance.GetMaxCarsWithDifferentNumbers() != 3;
+		UpdateFourthBuyButton ();
 
 		m_BuyCardsGUI.panel.SetActive(true);
 
 		UtilsBingo.SelectIfNotActiveSelected(m_BuyCardsGUI.defaultSelected);
+	}
+
+	void UpdateFourthBuyButton()
+	{
+		// The fourth buy button is turned off when the no-repeat-numbers option is on and only 3
+		// cards with different numbers are possible.
+		m_BuyCardsGUI.cardsButtons [3].interactable = ! Singleton<PlayerController>.Instance.Player.noRepeatNumbers ||
+			Singleton<RoomController>.Instance.GetMaxCarsWithDifferentNumbers() != 3;
 	}
 
 	void CheckForLockedBuyCardButtons()

@@ -14,7 +14,6 @@ public class RankingGUI : MonoBehaviour, IRoomReceiver
 	public Text[] cells2CallTexts;
 
 	private Dictionary<string, int> m_Ranking = new Dictionary<string, int>();
-	private List<PlayerInRoom> m_Players = new List<PlayerInRoom>();
 
 	public void OnRoomProperties(RoomProperties _RoomProperties) { }
 
@@ -52,13 +51,13 @@ public class RankingGUI : MonoBehaviour, IRoomReceiver
 	/// </summary>
 	void UpdateRanking()
 	{
-		m_Players = new List<PlayerInRoom> (Singleton<RoomController>.Instance.GetPlayersInRoom ());
-		m_Players.Sort ();
+		List<PlayerInRoom> players = new List<PlayerInRoom> (Singleton<RoomController>.Instance.GetPlayersInRoom ());
+		players.Sort ();
 
 		for (int i = 0; i < rows.Length; i++) {
-			rows[i].SetActive (i < m_Players.Count);
-			if (i < m_Players.Count) {
-				string playerId = m_Players[i].playerId;
+			rows[i].SetActive (i < players.Count);
+			if (i < players.Count) {
+				string playerId = players[i].playerId;
 				playerImages[i].texture = Singleton<InfoController>.Instance.GetPlayerSprite (playerId);
 				playerNameTexts[i].text = Singleton<InfoController>.Instance.GetPlayerName (playerId);
 				cells2CallTexts[i].text = (m_Ranking.ContainsKey (playerId) && m_Ranking[playerId] < 99) ? m_Ranking[playerId].ToString () : "-";
