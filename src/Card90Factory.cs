@@ -45,18 +45,24 @@ public class Card90Factory {
         // auxiliar list to store number of empty cells by row
         int[] col_nonempty = new int[3 * ncards];
 
-        // with 4 cards, first spread a fixed number of empty cells over each column
-        if (ncards == 4) {
-            // 17 blanks per column, with 36 in total over 12 rows, so each row gets 4 blanks up
-            // front and every column stays within its pool of 10 or 11.
-            IList<int> num_nonempty_in_column = new List<int>() { 3, 2, 2, 2, 2, 2, 2, 2, 1 };
+        // from 4 cards on, first spread over each column the empty cells that keep its numbers
+        // within its pool of 9, 10 or 11
+        if (ncards >= 4) {
+            // 3 cells a card less the pool: { 3, 2, 2, 2, 2, 2, 2, 2, 1 } with 4 cards; with 6
+            // cards they take all 4 blanks of every row.
+            IList<int> num_nonempty_in_column = keys.ConvertAll(possibleKeys => 3 * ncards - possibleKeys.Count);
             // for each column
             for (int i = 0; i < 9; i++) {
                 // set empty cells in random rows
                 for (int j = 0; j < num_nonempty_in_column[i]; j++) {
+                    // Wants a row with the fewest blanks (fewer than 4) and a cell not already
+                    // blanked, so the last columns still find their rows.
+                    int fewest = 4;
+                    for (int r = 0; r < 3 * ncards; r++) {
+                        if (cell_numbers[r * 9 + i] != 0) fewest = Math.Min(fewest, col_nonempty[r]);
+                    }
                     int row = UnityEngine.Random.Range(0, 3 * ncards);
-                    // Wants a row with fewer than 4 blanks and a cell not already blanked.
-                    while (col_nonempty[row] == 4 || cell_numbers[row*9+i] == 0) {
+                    while (col_nonempty[row] != fewest || cell_numbers[row*9+i] == 0) {
                         row = UnityEngine.Random.Range(0, 3 * ncards);
                     };
                     cell_numbers[row * 9 + i] = 0;
@@ -68,7 +74,7 @@ public class Card90Factory {
         // set random cells of each row to 0 until
         // the row has 4 empty cells
         for (int row = 0; row < 3*ncards; row++) {
-            // Tops every row up to 4 blanks; for other card counts this pass places every blank.
+            // Tops every row up to 4 blanks; with fewer than 4 cards this pass places every blank.
             while (col_nonempty[row] != 4) {
 
                 int col = UnityEngine.Random.Range(0, 9);
@@ -90,8 +96,8 @@ public class Card90Factory {
 
 			for (int j=0; j< 3*ncards; j++) {
                 if (cell_numbers[j * 9 + i] == -1) {
-                    // Numbers drawn here leave the column pool, so no card repeats a number; a
-                    // pool that runs out makes Random.Range(0,0) return 0 and the indexing throw.
+                    // Numbers drawn here leave the column pool, so no card repeats a number; the
+                    // blanks above leave no column more cells than its pool holds.
                     int next_key = possibleKeys[UnityEngine.Random.Range(0, possibleKeys.Count)];
                     possibleKeys.Remove(next_key);
                     cell_numbers[j * 9 + i] = next_key;

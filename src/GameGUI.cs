@@ -1396,14 +1396,13 @@ public class GameGUI : MonoBehaviour,IRoomReceiver
 
 	#endregion
 
-	DateTime focusTime;
+	DateTime focusTime = DateTime.Now;
 
 	void OnApplicationFocus(bool _focusStatus) {
 		Debug.Log ("OnApplicationFocus " + _focusStatus + " DateNow:" +DateTime.Now +" Focustime:" +focusTime );	
 		if(_focusStatus){
-			// Coming back after more than an hour in the background reloads the Loading scene. If
-			// focus is gained before it was ever lost, focusTime is DateTime.MinValue and this
-			// reload also happens.
+			// Coming back after more than an hour in the background reloads the Loading scene; the
+			// hour counts from the scene's start until focus is first lost.
 			if(focusTime.AddHours(1) < DateTime.Now){
 				Application.LoadLevel("Loading");
 			}

@@ -115,7 +115,7 @@ public abstract class OfflineBingoRoom<T> : BingoRoom<T> where T : MonoBehaviour
     public override string GetMatchId() {
         // The match id is the room name plus the server time to the minute, so games in one room
         // within the same minute share an id.
-        return roomProperties.roomName + long.Parse(BackendController.GetServerTime().ToString("yyMMddhhmm"));
+        return roomProperties.roomName + long.Parse(BackendController.GetServerTime().ToString("yyMMddHHmm"));
     }
 
     public override void AddJackpot(int numcards)

@@ -335,7 +335,6 @@ public class PhotonManager : Photon.MonoBehaviour
                     this.Invoke("WaitForWaiting", 1f);
                 }
             }
-            return;
         }
         else
         {
@@ -756,7 +755,7 @@ public class PhotonManager : Photon.MonoBehaviour
             roomCustomProperties[roomStateConst] = _NewGameState;
             if (_NewGameState == GameState.Waiting)
             {
-                gameNum = (int)(long.Parse(BackendController.GetServerTime().ToString("yyMMddhhmm")) % 1000000000);
+                gameNum = (int)(long.Parse(BackendController.GetServerTime().ToString("yyMMddHHmm")) % 1000000000);
                 roomCustomProperties[roomGameNumConst] = gameNum;
                 roomCustomProperties[roomGameWinnerLineConst] = null;
                 roomCustomProperties[roomGameWinnerDoubleConst] = null;

@@ -103,10 +103,11 @@ public class PlayerAuto : MonoBehaviour, IRoomReceiver {
         int first = ballscalled;
         ballscalled = numbers.Count;
       
-        // myCards is read after the delay, so it holds the cards current at that moment; it is
-        // null if none were bought.
+        // myCards is read after the delay, so it holds the cards current at that moment; with
+        // none bought there is nothing to daub.
         yield return new WaitForSeconds(Random.Range(minT2Action, maxT2Action));
         Card[] myCards = Singleton<RoomController>.Instance.GetCards();
+        if (myCards == null) yield break;
 
         for(int i = first; i < numbers.Count; ++i)
         {

@@ -100,20 +100,25 @@ public class PlayerBot : MonoBehaviour, IRoomReceiver {
     /// Comprando cartones
     /// </summary>
     void BuyCards() {
-        // The arguments are passed max first, then min. The int overload of Random.Range excludes
-        // its upper bound. The last argument, true, is passed on as canRepitNumbers.
-        room.BuyCards(botId, Random.Range(botProperties.maxcards, botProperties.mincards), true);
+        // From mincards to maxcards: the int overload of Random.Range excludes its upper bound.
+        // The last argument, true, is passed on as canRepitNumbers.
+        room.BuyCards(botId, Random.Range(botProperties.mincards, botProperties.maxcards + 1), true);
     }
 
 	/// <summary>
     /// Esperar para dar al botón
     /// </summary>
     IEnumerator OnBallCallOutWait(IList<int> numbers) {
+        // Same rule as PlayerAuto: the count moves on before the waits, so a later call-out or a
+        // new game's reset is not undone when this one ends.
+        int first = ballscalled;
+        ballscalled = numbers.Count;
        
         yield return new WaitForSeconds(Random.Range(botProperties.minT2Action, botProperties.maxT2Action));
         Card[] myCards = room.GetCards(botId);
+        if (myCards == null) yield break;
 
-        for(int i = ballscalled; i < numbers.Count; ++i)
+        for(int i = first; i < numbers.Count; ++i)
         {
             int number = numbers[i];
 
@@ -143,8 +148,5 @@ public class PlayerBot : MonoBehaviour, IRoomReceiver {
                 }
             }
         }
-
-        // Same rule as PlayerAuto: this count is updated only after all the waits are over.
-        ballscalled = numbers.Count;
     }
 }

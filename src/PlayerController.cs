@@ -948,9 +948,10 @@ public class PlayerController : Singleton<PlayerController>
         try
         {
             BinaryFormatter bf = new BinaryFormatter();
-            FileStream file = File.Create(filePath);
-            bf.Serialize(file, _Player);
-            file.Close();
+            using (FileStream file = File.Create(filePath))
+            {
+                bf.Serialize(file, _Player);
+            }
         }
         catch (Exception ex)
         {
@@ -979,7 +980,10 @@ public class PlayerController : Singleton<PlayerController>
                     Debug.LogError(e.Message);
                     player = null;
                 }
-                file.Close();
+                finally
+                {
+                    file.Close();
+                }
             }
         }
         catch (Exception ex)

@@ -54,7 +54,6 @@ public class RateFeedbackGUI : MonoBehaviour
 		m_FinalMessageFeedback.SetActive(false);
 		
 		RateApp();
-		SoundController.Instance.Play_SoundClick();
 	}
 
 	public void OnRateNo()

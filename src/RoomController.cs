@@ -476,7 +476,7 @@ public class RoomController : Singleton<RoomController>
         // Pick a random number from 0 to the total prob expected
         float rnd = UnityEngine.Random.Range(0, total);
         int posSelected = 0;
-        for (; posSelected < Singleton<InfoController>.Instance.GameInfo.Boosters.Length && rnd > 0; posSelected++)
+        for (; posSelected < Singleton<InfoController>.Instance.GameInfo.Boosters.Length && rnd >= 0; posSelected++)
         {
             if (!firedBoosters.Contains(posSelected))
             {

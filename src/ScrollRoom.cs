@@ -100,8 +100,8 @@ public class ScrollRoom : MonoBehaviour
 
 		onlinePlayersText.gameObject.SetActive(false);
 	
-		// A room counts as online only when it is marked online and the player is online too.
-		bool online = Singleton<InfoController>.Instance.GameInfo.Rooms [room].online && PlayerController.online;
+		// An online room stays shown online; while the player is offline it cannot be joined.
+		bool online = Singleton<InfoController>.Instance.GameInfo.Rooms [room].online;
 
 		// Unlocked when the player's level is at least the room's required level, e.g. level 5
 		// opens a room needing 5.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -182,6 +183,15 @@ public class GameTests
 		p.WaitFor(() => Room.GetBallsCalled().Count >= 5, 60);
 		Assert.True(Gui.m_RoomCommonGUI.gameInfoWaitingNextGame.activeSelf);
 		Assert.False(Gui.m_BuyCardsGUI.panel.activeSelf);
+		// Auto-play turned on now has no cards to daub until the next game.
+		StringWriter log = new StringWriter();
+		TextWriter stderr = Console.Error;
+		Console.SetError(log);
+		p.Do("set PlayerController.playauto true");
+		p.Wait(10);
+		p.Do("set PlayerController.playauto false");
+		Console.SetError(stderr);
+		Assert.DoesNotContain("Exception", log.ToString());
 		p.Do("call GameGUI.PlayNow");
 		Assert.False(Gui.m_RoomCommonGUI.gameInfoWaitingNextGame.activeSelf);
 		Assert.True(Gui.m_BuyCardsGUI.panel.activeSelf);
@@ -191,6 +201,7 @@ public class GameTests
 	public void TheTutorialIsAFreeTutorialCardWithPopupsOnLineAndDoubleAndEndsWithItsDialog()
 	{
 		Play p = Play.AtMainMenu();
+		Info.Rooms[0].maxBots = 0;   // no bot takes the line first
 		p.EnterRoom(0);
 		Assert.True(Gui.m_Tutorial.activeSelf);
 		Assert.False(Gui.m_HomeButton.activeSelf);

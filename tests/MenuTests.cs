@@ -229,9 +229,9 @@ public class MenuTests
 		Assert.Contains("m_SettingsGUI/languageDropdown: dropdown 1", screen);
 		Assert.Contains("m_SettingsGUI/adsConsentToggle: toggle off", screen);
 		Assert.Equal("1", Play.Player.locale);
-		// Online rooms are then played offline (shown in the chosen Spanish).
+		// Online rooms are then not joined (their label in the chosen Spanish).
 		Assert.False(PlayerController.online);
-		Assert.Contains("Room3/onlineText: \"Sin conexión\"", screen);
+		Assert.Contains("Room3/onlineText: \"En línea\"", screen);
 	}
 
 	// From the menu into room 0 and back, as after a game.

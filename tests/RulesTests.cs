@@ -74,6 +74,25 @@ public class RulesTests
 		}
 	}
 
+	[Fact]
+	public void FiveOrSixCardsOf90ShareNoNumberAndEachColumnKeepsItsTens()
+	{
+		foreach (int ncards in new[] { 5, 6 })
+			for (int seed = 0; seed < 20; seed++)
+			{
+				UnityEngine.Random.InitState(seed);
+				Card[] cards = Card90Factory.GenerateCardsNOrepitedNumbers(ncards);
+				List<int> all = cards.SelectMany(c => Numbers(c, Enumerable.Range(0, 27))).ToList();
+				Assert.Equal(15 * ncards, all.Count);
+				Assert.Equal(all.Count, all.Distinct().Count());
+				// cell col*3+row: column 0 holds 1-9, column 8 80-90
+				foreach (Card c in cards)
+					for (int cell = 0; cell < 27; cell++)
+						if (!c.isDisabled[cell])
+							Assert.Equal(cell / 3, Math.Min(c.numbers[cell] / 10, 8));
+			}
+	}
+
 	/// <summary>A player past the tutorial in room 0 with no bots, so that only the player's calls count.</summary>
 	static Play AloneInRoom(Action<RoomProperties> config = null)
 	{
@@ -215,7 +234,28 @@ public class RulesTests
 		}
 		Assert.False(popups.unlockedFriendPopup.activeSelf || popups.unlockedRoomPopup.activeSelf);
 		Assert.False(Singleton<NotificationsController>.Instance.IsNotification());
-		// The room takes in the bots of the new level.
+		// The room takes in the bots of the new level, and shows the player's new level.
 		Assert.Equal(info.Bots.Count(b => b.level <= level) + 1, Room.GetPlayersInRoom().Count);
+		Assert.Equal(level, Singleton<InfoController>.Instance.GetPlayerLevel(Play.Controller.GetPlayerId()));
+	}
+
+	[Fact]
+	public void ABotDaubsTheNewGamesBallsWhileTheLastGamesDaubsEndLate()
+	{
+		Play play = AloneInRoom();
+		IBingoRoom room = Singleton<OfflineBingoRoom75>.Instance;
+		PlayerBot bot = PlayerBot.NewBot(Singleton<InfoController>.Instance.GameInfo.Bots[0]);
+		bot.InitBotAndBuy(room);
+		play.Wait(4);
+		int[] last = room.GetCards(bot.botId)[0].numbers.Where(n => n > 0).Take(4).ToArray();
+		bot.OnBallCallOut(last);   // four daubs, each after a wait
+		bot.OnGameState(GameState.Waiting, null);
+		play.Wait(20);
+
+		Card card = room.GetCards(bot.botId)[0];
+		int first = card.numbers.First(n => n > 0 && !last.Contains(n));
+		bot.OnBallCallOut(new[] { first });
+		play.Wait(5);
+		Assert.True(card.isDaub[card.numbers.IndexOf(first)]);
 	}
 }

@@ -149,9 +149,9 @@ public class StartupTests
 		Assert.False(PlayerController.online);
 		Assert.False(BackendController.IsLoggedIn());
 		Assert.False(PhotonNetwork.connected);
-		// Room 3 is an online room: shown offline.
+		// Room 3 is an online room: still shown online.
 		Assert.True(Singleton<InfoController>.Instance.GameInfo.Rooms[3].online);
-		Assert.Contains("Room3/onlineText: \"Offline\"", play.Show());
+		Assert.Contains("Room3/onlineText: \"Online\"", play.Show());
 	}
 
 	[Fact]
