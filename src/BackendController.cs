@@ -107,11 +107,11 @@ public class BackendController  {
 		loginBE_Step2 = false;	
 		loginBE_Step3 = false;
 	
-		// Resets only the local anchor. A server time already synced is kept, so GetServerTime
-		// keeps giving server time across a re-init.
-		localTimeOnStart = DateTime.Now.ToUniversalTime();        
+		// Resets the anchors only before a sync. A server time already synced keeps both, so
+		// GetServerTime keeps giving server time across a re-init.
 		
 		if (!serverTimeInit) {
+			localTimeOnStart = DateTime.Now.ToUniversalTime();        
 			serverTimeOnStart = DateTime.Now.ToUniversalTime();
 		}
 	}
@@ -288,6 +288,7 @@ public class BackendController  {
 				Debug.Log ("[PLAYFAB GetTime] " + result.Time.ToString() );
 				loginBE_Step2 = true;
 					serverTimeOnStart = result.Time;                        
+					localTimeOnStart = DateTime.Now.ToUniversalTime();
 					// Coin statistics are only sent once this is true, see
 					// UpdateUserStatisticsCoins.
 					serverTimeInit = true;
@@ -330,7 +331,7 @@ public class BackendController  {
 	}
 
 	/// <summary>
-	/// Server time equals the synced server time plus the local time elapsed since Init. Example:
+	/// Server time equals the synced server time plus the local time elapsed since the sync. Example:
 	/// synced at 12:00:00 server time while local UTC was 11:58:30. At local 11:59:30 one minute
 	/// has passed, so the result is 12:01:00. Before a sync, both anchors hold local time and the
 	/// result is plain local UTC.

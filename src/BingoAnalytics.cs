@@ -53,12 +53,12 @@ public class BingoAnalytics
 	}
 
 	/// <summary>
-	/// Purchases go straight to FB.LogPurchase without the consent check in TrackEvent. A null
-	/// currency code logs nothing.
+	/// Purchases go to FB.LogPurchase, not through TrackEvent, but with its consent and SDK
+	/// checks. A null currency code logs nothing.
 	/// </summary>
 	public static void TrackEventCoinsPurchase(string productid, int coins, string isoCurrencyCode, decimal localizedPrice)
 	{
-		if (isoCurrencyCode != null)
+		if (isoCurrencyCode != null && Singleton<PlayerController>.Instance.Player.gdprAnalyticsConsent && FB.IsInitialized)
 		{
 			if (Application.platform.Equals( RuntimePlatform.Android) )
 			{
@@ -82,7 +82,7 @@ public class BingoAnalytics
 
 	public static void TrackEventTicketsPurchase(string productid, int tickets, string isoCurrencyCode, decimal localizedPrice)
 	{
-		if (isoCurrencyCode != null)
+		if (isoCurrencyCode != null && Singleton<PlayerController>.Instance.Player.gdprAnalyticsConsent && FB.IsInitialized)
 		{
 			if (Application.platform.Equals( RuntimePlatform.Android) )
 			{
@@ -102,7 +102,7 @@ public class BingoAnalytics
 
 	public static void TrackEventLimitedTimeDealPurchase(string productid, int coins, int tickets, int energy, int keys, string isoCurrencyCode, decimal localizedPrice)
 	{
-		if (isoCurrencyCode != null)
+		if (isoCurrencyCode != null && Singleton<PlayerController>.Instance.Player.gdprAnalyticsConsent && FB.IsInitialized)
 		{
 			if (Application.platform.Equals( RuntimePlatform.Android) )
 			{

@@ -340,8 +340,8 @@ public class FacebookController
                 Debug.Log(result.RawResult);
                 if (!result.Cancelled)
                 {
-                    // ResultDictionary is enumerated before its null check below.
-                    foreach (string key in result.ResultDictionary.Keys)
+                    // An answer without a result dictionary, such as an error, lists nothing.
+                    foreach (string key in result.ResultDictionary != null ? result.ResultDictionary.Keys : new List<string>())
                     {
                         Debug.Log("OnFriends result: " + key + " " + result.ResultDictionary[key]);
                     }

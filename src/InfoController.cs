@@ -109,11 +109,10 @@ public class InfoController : Singleton<InfoController>
 		UnityWebRequest www = UnityWebRequest.Get(serverUrl + "&reload=" + UnityEngine.Random.Range(0, 999999));
 		yield return www.Send();
 
-		if (www.isNetworkError)
+		if (www.isNetworkError || www.isHttpError)
 		{
 			Debug.Log(www.error);
-			// Only network errors keep the bundled config; an HTTP error body is still parsed as
-			// JSON.
+			// Network and HTTP errors keep the bundled config.
 			yield return true;
 		}
 		else
@@ -149,7 +148,7 @@ public class InfoController : Singleton<InfoController>
 		UnityWebRequest www = UnityWebRequest.Get(serverUrl + "&reload=" + UnityEngine.Random.Range(0, 999999));
 		yield return www.Send();
 
-		if (www.isNetworkError)
+		if (www.isNetworkError || www.isHttpError)
 		{
 			Debug.Log(www.error);
 			yield return true;
@@ -305,6 +304,7 @@ public class InfoController : Singleton<InfoController>
 				}
 			}
 		}
+		www.Dispose();
 	}
 
 	public void RegisterPlayerURL(string playerId, string playerName, int playerLevel, int avatar, string url)
@@ -345,11 +345,12 @@ public class InfoController : Singleton<InfoController>
 			if (texture != null)
 			{
 				playerTexturesByURL[url] = texture;
-				RegisterPlayer(playerId, playerName, playerLevel, texture);
+				playerTextures[playerId] = texture;
 			}
 		}
 		// Reset even on failure so IsLoadingTexture never stays true.
 		loadingTextures[playerId] = false;
+		www.Dispose();
 	}
 
 	public string GetPlayerName(string playerId)

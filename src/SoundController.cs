@@ -157,6 +157,7 @@ public class SoundController : MonoBehaviour
                 audioSource.clip = pAudioClip;
                 audioSource.ignoreListenerVolume = true;
                 audioSource.playOnAwake = false;
+                audioSource.volume = m_MusicVolume * 0.5f;
                 audioSource.Play();
             }
         }
@@ -501,6 +502,8 @@ public class SoundController : MonoBehaviour
             // Parenting the bundle's object under this one keeps its clips alive across scene
             // loads.
             obj.transform.parent = transform;
+            // The previous language's object under this one goes, so they do not pile up.
+            if( m_bingoSounds != null && m_bingoSounds.transform.parent == transform ) Destroy( m_bingoSounds.gameObject );
             m_bingoSounds = obj.GetComponent<SoundLocalization>();
         }
     }

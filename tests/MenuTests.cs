@@ -84,6 +84,16 @@ public class MenuTests
 		Assert.Equal(100, Play.Controller.GetCoins());
 		Assert.True(Purchaser.CompletePendingPurchaseForTest());
 		Assert.Equal(100 + Economy.coinDeals[0].total, Play.Controller.GetCoins());
+
+		// Without analytics consent (settings) a purchase is not reported to Facebook.
+		play.Do("call EconomicGUI.OpenPanelSettings", "set EconomicGUI.m_SettingsGUI.analyticsConsentToggle.isOn false",
+			"call EconomicGUI.OnConsentsChange", "call EconomicGUI.OnBuyCoins 0");
+		System.IO.TextWriter log = Console.Error;
+		System.IO.StringWriter logged = new System.IO.StringWriter();
+		Console.SetError(logged);
+		try { Assert.True(Purchaser.CompletePendingPurchaseForTest()); }
+		finally { Console.SetError(log); }
+		Assert.DoesNotContain("FB: purchase", logged.ToString());
 	}
 
 	[Fact]

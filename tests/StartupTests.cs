@@ -99,6 +99,24 @@ public class StartupTests
 	}
 
 	[Fact]
+	public void ServerTimeKeepsToTheBackendClockAfterALateLoginAndAReturnToLoading()
+	{
+		Play play = new Play();
+		play.WaitFor(() => Play.Get<Loading>().m_ConsentPopup.activeSelf, 10);
+		System.Threading.Thread.Sleep(1500);   // the player answers a while after the start
+		play.Do("call Loading.OnConsentOK", "call Loading.OnGuestLogin");
+		play.WaitFor(() => Application.loadedLevelName == "MainMenu", 20);
+		Assert.True(BackendController.IsServerTimeInit());
+		Assert.InRange((BackendController.GetServerTime() - System.DateTime.UtcNow).TotalSeconds, -1, 1);
+
+		System.Threading.Thread.Sleep(1500);
+		play.Do("call EconomicGUI.OnResetConfirm");   // starts again from Loading
+		play.Wait(0.1f);
+		Assert.Equal("Loading", Application.loadedLevelName);
+		Assert.InRange((BackendController.GetServerTime() - System.DateTime.UtcNow).TotalSeconds, -1, 1);
+	}
+
+	[Fact]
 	public void EnteringAnUnlockedRoomOpensTheGame()
 	{
 		Play play = Play.AtMainMenu();

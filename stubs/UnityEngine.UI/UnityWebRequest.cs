@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 namespace UnityEngine.Networking
 {
 	// A real HTTP GET run as a task; the request's results are filled before the task ends.
-	public class UnityWebRequest
+	public class UnityWebRequest : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
 
@@ -30,6 +30,9 @@ namespace UnityEngine.Networking
 		internal static UnityWebRequest GetWith(string uri, DownloadHandler handler) { return new UnityWebRequest(uri, handler); }
 
 		public UnityWebRequestAsyncOperation Send() { return SendWebRequest(); }
+
+		// Nothing native is held here; the response was read and released by Fetch.
+		public void Dispose() { }
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
