@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -184,14 +183,9 @@ public class GameTests
 		Assert.True(Gui.m_RoomCommonGUI.gameInfoWaitingNextGame.activeSelf);
 		Assert.False(Gui.m_BuyCardsGUI.panel.activeSelf);
 		// Auto-play turned on now has no cards to daub until the next game.
-		StringWriter log = new StringWriter();
-		TextWriter stderr = Console.Error;
-		Console.SetError(log);
-		p.Do("set PlayerController.playauto true");
-		p.Wait(10);
+		string log = Play.Logged(() => { p.Do("set PlayerController.playauto true"); p.Wait(10); });
 		p.Do("set PlayerController.playauto false");
-		Console.SetError(stderr);
-		Assert.DoesNotContain("Exception", log.ToString());
+		Assert.DoesNotContain("Exception", log);
 		p.Do("call GameGUI.PlayNow");
 		Assert.False(Gui.m_RoomCommonGUI.gameInfoWaitingNextGame.activeSelf);
 		Assert.True(Gui.m_BuyCardsGUI.panel.activeSelf);

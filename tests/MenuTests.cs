@@ -88,12 +88,7 @@ public class MenuTests
 		// Without analytics consent (settings) a purchase is not reported to Facebook.
 		play.Do("call EconomicGUI.OpenPanelSettings", "set EconomicGUI.m_SettingsGUI.analyticsConsentToggle.isOn false",
 			"call EconomicGUI.OnConsentsChange", "call EconomicGUI.OnBuyCoins 0");
-		System.IO.TextWriter log = Console.Error;
-		System.IO.StringWriter logged = new System.IO.StringWriter();
-		Console.SetError(logged);
-		try { Assert.True(Purchaser.CompletePendingPurchaseForTest()); }
-		finally { Console.SetError(log); }
-		Assert.DoesNotContain("FB: purchase", logged.ToString());
+		Assert.DoesNotContain("FB: purchase", Play.Logged(() => Assert.True(Purchaser.CompletePendingPurchaseForTest())));
 	}
 
 	[Fact]

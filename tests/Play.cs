@@ -52,6 +52,17 @@ public class Play
 		return text;
 	}
 
+	/// <summary>What the engine's log (standard error) takes while the action runs.</summary>
+	public static string Logged(Action action)
+	{
+		StringWriter log = new StringWriter();
+		TextWriter stderr = Console.Error;
+		Console.SetError(log);
+		try { action(); }
+		finally { Console.SetError(stderr); }
+		return log.ToString();
+	}
+
 	public string Show()
 	{
 		return Do("show");
