@@ -342,10 +342,9 @@ public class BackendController  {
 			Debug.LogWarning ("Server Time not initializated");			
 		} 
 				
-		DateTime DateTimeServerNow, DateTimeLocalNow;
-        DateTimeServerNow = DateTime.Now.ToUniversalTime();
+		DateTime localNow = DateTime.Now.ToUniversalTime();
 				
-		TimeSpan timeDiff = DateTimeServerNow.Subtract(localTimeOnStart);
+		TimeSpan timeDiff = localNow.Subtract(localTimeOnStart);
 		
 		return serverTimeOnStart.Add(timeDiff);		
 	}						

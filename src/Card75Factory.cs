@@ -10,16 +10,16 @@ public class Card75Factory {
     /// </summary>
     static public Card75[] GenerateCardsNOrepitedNumbers(int ncards) {
 
-        int number_of_rows = ncards;
-        if (number_of_rows > 3) {
-            number_of_rows = 3;
+        int number_of_cards = ncards;
+        if (number_of_cards > 3) {
+            number_of_cards = 3;
         }
 
-		int[] cell_numbers = new int[25 * number_of_rows];
+		int[] cell_numbers = new int[25 * number_of_cards];
 	
 		// -1 for empty
 		for (int i = 0; i< 5; i++) {
-			for (int j=0; j< 5 * number_of_rows; j++) {
+			for (int j=0; j< 5 * number_of_cards; j++) {
 				// Buffer laid out as 5 entries per line, with line j running from 0 to 5*rows-1.
 				cell_numbers[j*5+i] = -1;
 			}
@@ -45,7 +45,7 @@ public class Card75Factory {
 
 			List<int> possibleKeys = keys[i];
 
-			for (int j=0; j< 5*number_of_rows; j++) {
+			for (int j=0; j< 5*number_of_cards; j++) {
 				// Removing each drawn value keeps numbers unique across all cards.
 				int next_key = possibleKeys[UnityEngine.Random.Range(0, possibleKeys.Count)];
 				possibleKeys.Remove(next_key);
@@ -53,20 +53,20 @@ public class Card75Factory {
 			}
         }
 
-        Card75[] cards = new Card75[number_of_rows];
+        Card75[] cards = new Card75[number_of_cards];
 
-		for (int i=0; i<number_of_rows; i++) {
-			int[] aux = new int[25];
+		for (int i=0; i<number_of_cards; i++) {
+			int[] card_numbers = new int[25];
 	
 			for (int r=0; r<5; r++) {
 				for (int c=0; c<5; c++) {
 					// Turns column-major data into row-major, so card row r holds column band r as
 					// Card75 expects.
-					aux[r*5+c] = cell_numbers[i*5*5+c*5+r];
+					card_numbers[r*5+c] = cell_numbers[i*5*5+c*5+r];
 				}
 			}
 
-			cards[i] = new Card75(aux);
+			cards[i] = new Card75(card_numbers);
 		}
 
 		return cards;

@@ -30,8 +30,8 @@ public class Card90 : Card {
     }
 
     public Card90(bool IsTutorial) : base(27) {
-        IList<int> check = new List<int>();
-        IList<int> list = new List<int>();
+        IList<int> usedNumbers = new List<int>();
+        IList<int> disabledCells = new List<int>();
 
 	    if (IsTutorial)
         {
@@ -39,12 +39,12 @@ public class Card90 : Card {
 			{
 				if (CardTutorial[i] == 0)
 				{
-					list.Add(i);
+					disabledCells.Add(i);
 					disableCell(i);
 				}
 				else
 				{
-					check.Add(CardTutorial[i]);
+					usedNumbers.Add(CardTutorial[i]);
 					numbers[i] = CardTutorial[i];
 				}
 			}
@@ -64,12 +64,12 @@ public class Card90 : Card {
 					// Retries until it finds a fresh cell in this row inside a column with spare
 					// numbers; it can spin forever if the last row's remaining columns are all at
 					// 1.
-					while (list.Contains(cell) || column_non_disabled_cells[col] <= 1) {
+					while (disabledCells.Contains(cell) || column_non_disabled_cells[col] <= 1) {
 						col = UnityEngine.Random.Range(0, 9);
 						cell = col * 3 + i;
 					}
 					column_non_disabled_cells[col]--;
-					list.Add(cell);
+					disabledCells.Add(cell);
 					disableCell(cell);
 				}
 			}
@@ -90,10 +90,10 @@ public class Card90 : Card {
 					if (!isDisabled[cell]) {
 						// Column 0 draws 1..9, columns 1-7 draw 10i..10i+9, column 8 draws 80..90.
 						int new_number = UnityEngine.Random.Range(10 * i + first_offset, 10 * (i + 1) + second_offset);
-						while (check.Contains(new_number)) {
+						while (usedNumbers.Contains(new_number)) {
 							new_number = UnityEngine.Random.Range(10 * i + first_offset, 10 * (i + 1) + second_offset);
 						}
-						check.Add(new_number);
+						usedNumbers.Add(new_number);
 						numbers[cell] = new_number;
 					}
 				}
@@ -150,7 +150,7 @@ public class Card90 : Card {
 	}
 
 	private bool CheckForDoubleLine(IList<int> BallsCalled) {
-		int check = 0;
+		int completedLines = 0;
 		
 		for (int i=0; i<3; i++) {
 			bool cur_check = true;
@@ -162,11 +162,11 @@ public class Card90 : Card {
 			}
 			
 			if (cur_check) {
-				check++;
+				completedLines++;
 			}
 		}
 
-		return check >= 2;
+		return completedLines >= 2;
 	}
 
 	private bool CheckForBingo(IList<int> BallsCalled) {
@@ -206,21 +206,21 @@ public class Card90 : Card {
 	/// Picks the smallest total from the three possible row pairs.
 	/// </summary>
 	private int Cells2CallDoubleLine() {
-		int[] daubeds = {0, 0, 0};
+		int[] undaubedPerRow = {0, 0, 0};
 		for (int i=0; i<3; i++) {
 			for (int j=0; j<9; j++) {
 				bool daubed = isDaub[j*3+i];
 				if (!isDisabled[j*3+i] && !daubed) {
-					daubeds[i]++;
+					undaubedPerRow[i]++;
 				}
 			}
 		}
-		int cells2call = daubeds[0]+daubeds[1];
-		if (daubeds[0]+daubeds[2] < cells2call) {
-			cells2call = daubeds[0]+daubeds[2];
+		int cells2call = undaubedPerRow[0]+undaubedPerRow[1];
+		if (undaubedPerRow[0]+undaubedPerRow[2] < cells2call) {
+			cells2call = undaubedPerRow[0]+undaubedPerRow[2];
 		}
-		if (daubeds[1]+daubeds[2] < cells2call) {
-			cells2call = daubeds[1]+daubeds[2];
+		if (undaubedPerRow[1]+undaubedPerRow[2] < cells2call) {
+			cells2call = undaubedPerRow[1]+undaubedPerRow[2];
 		}
 
 		return cells2call;

@@ -43,30 +43,30 @@ public class Card90Factory {
         // mark empty cells (0), every row gets 4 empty cells
 
         // auxiliar list to store number of empty cells by row
-        int[] col_nonempty = new int[3 * ncards];
+        int[] empty_in_row = new int[3 * ncards];
 
         // from 4 cards on, first spread over each column the empty cells that keep its numbers
         // within its pool of 9, 10 or 11
         if (ncards >= 4) {
             // 3 cells a card less the pool: { 3, 2, 2, 2, 2, 2, 2, 2, 1 } with 4 cards; with 6
             // cards they take all 4 blanks of every row.
-            IList<int> num_nonempty_in_column = keys.ConvertAll(possibleKeys => 3 * ncards - possibleKeys.Count);
+            IList<int> num_empty_in_column = keys.ConvertAll(possibleKeys => 3 * ncards - possibleKeys.Count);
             // for each column
             for (int i = 0; i < 9; i++) {
                 // set empty cells in random rows
-                for (int j = 0; j < num_nonempty_in_column[i]; j++) {
+                for (int j = 0; j < num_empty_in_column[i]; j++) {
                     // Wants a row with the fewest blanks (fewer than 4) and a cell not already
                     // blanked, so the last columns still find their rows.
                     int fewest = 4;
                     for (int r = 0; r < 3 * ncards; r++) {
-                        if (cell_numbers[r * 9 + i] != 0) fewest = Math.Min(fewest, col_nonempty[r]);
+                        if (cell_numbers[r * 9 + i] != 0) fewest = Math.Min(fewest, empty_in_row[r]);
                     }
                     int row = UnityEngine.Random.Range(0, 3 * ncards);
-                    while (col_nonempty[row] != fewest || cell_numbers[row*9+i] == 0) {
+                    while (empty_in_row[row] != fewest || cell_numbers[row*9+i] == 0) {
                         row = UnityEngine.Random.Range(0, 3 * ncards);
                     };
                     cell_numbers[row * 9 + i] = 0;
-                    col_nonempty[row]++;
+                    empty_in_row[row]++;
                 }
             }
         }
@@ -75,7 +75,7 @@ public class Card90Factory {
         // the row has 4 empty cells
         for (int row = 0; row < 3*ncards; row++) {
             // Tops every row up to 4 blanks; with fewer than 4 cards this pass places every blank.
-            while (col_nonempty[row] != 4) {
+            while (empty_in_row[row] != 4) {
 
                 int col = UnityEngine.Random.Range(0, 9);
                 while (cell_numbers[row*9+col] == 0) {
@@ -83,7 +83,7 @@ public class Card90Factory {
                 }
 
                 cell_numbers[row*9+col] = 0;
-                col_nonempty[row]++; // row has one more empty cell
+                empty_in_row[row]++; // row has one more empty cell
             }
         }
 
@@ -108,17 +108,17 @@ public class Card90Factory {
         Card90[] cards = new Card90[ncards];
 
 		for (int i=0; i<ncards; i++) {
-			int[] aux = new int[27];
+			int[] card_numbers = new int[27];
 	
-			for (int r=0; r<9; r++) {
-				for (int c=0; c<3; c++) {
+			for (int col=0; col<9; col++) {
+				for (int row=0; row<3; row++) {
 					// Changes the row-major buffer to the column-major layout Card90 expects,
 					// index col*3+row.
-					aux[r*3+c] = cell_numbers[i*9*3+c*9+r];
+					card_numbers[col*3+row] = cell_numbers[i*9*3+row*9+col];
 				}
 			}
 
-			cards[i] = new Card90(aux);
+			cards[i] = new Card90(card_numbers);
 		}
 
 		return cards;

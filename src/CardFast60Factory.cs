@@ -10,12 +10,12 @@ public class CardFast60Factory {
     {
         int _ncards = ncards;
         if (_ncards > 3) { _ncards = 3; }
-        int[] b = new int[16*_ncards];
+        int[] cellNumbers = new int[16*_ncards];
 
         // Marks every slot as unfilled with -1 before the draw.
         for (int x = 0; x<4;x++) {
             for (int y = 0; y<4*_ncards;y++){
-                b[y * 4 + x] = -1;
+                cellNumbers[y * 4 + x] = -1;
             }
         }
         
@@ -36,26 +36,26 @@ public class CardFast60Factory {
             List<int> _values = columnValues[y];
             for (int x = 0; x < 4*_ncards; x++)
             {
-                int _n = _values[UnityEngine.Random.Range(0,_values.Count)];
+                int nextNumber = _values[UnityEngine.Random.Range(0,_values.Count)];
                 // Removing the drawn number keeps it from appearing on any other card in the set.
-                _values.Remove(_n);
-                b[x * 4 + y] = _n;
+                _values.Remove(nextNumber);
+                cellNumbers[x * 4 + y] = nextNumber;
             }
         }
        
         CardFast60[] res = new CardFast60[_ncards];
         for (int i=0; i<_ncards;i++)
         {
-            int[] n = new int[16];
+            int[] cardNumbers = new int[16];
             for (int y = 0; y < 4; y++) {
                 for (int x = 0; x < 4; x++)
                 {
                     // Swaps the indexes back so that each band ends up as one row of card i,
                     // matching the single-card layout.
-                    n[y*4+x]=b[i * 4 * 4 + x*4 +y];
+                    cardNumbers[y*4+x]=cellNumbers[i * 4 * 4 + x*4 +y];
                 }
             }
-            res[i] = new CardFast60(n);
+            res[i] = new CardFast60(cardNumbers);
         }
         return res;
     }

@@ -144,11 +144,11 @@ public class FriendsContent : MonoBehaviour
 		
 		// Friends Photon did not report are added with no location; rows already holds those added
 		// above, so none is added twice.
-		foreach (var friendId in friends.Values)
+		foreach (var friendInfo in friends.Values)
 		{
-			if (!rows.ContainsKey(friendId.FriendPlayFabId))
+			if (!rows.ContainsKey(friendInfo.FriendPlayFabId))
 			{
-				AddFriendItem(friendId, false, false, false, "");
+				AddFriendItem(friendInfo, false, false, false, "");
 			}
 		}
 
@@ -186,12 +186,12 @@ public class FriendsContent : MonoBehaviour
 	/// </summary>
 	private void AddFriendItem(string playerId, string avatarUrl, string friendName, bool SetLocation, bool IsOnline, bool IsInRoom, string roomName)
 	{
-		GameObject gameObject = Instantiate(friendsPrefab) as GameObject;
-		gameObject.transform.SetParent(base.gameObject.transform, true);
+		GameObject row = Instantiate(friendsPrefab);
+		row.transform.SetParent(base.gameObject.transform, true);
 
-		gameObject.GetComponent<RectTransform> ().SetPositionOfPivot (new Vector2 (0, -rows.Count () * swift + firstpos));
-		gameObject.GetComponent<RectTransform> ().SetDefaultScale (); // para que se ajuste el tamaño del objeto
-		FriendItemGUI friendItemGUI = gameObject.GetComponent<FriendItemGUI>();
+		row.GetComponent<RectTransform> ().SetPositionOfPivot (new Vector2 (0, -rows.Count () * swift + firstpos));
+		row.GetComponent<RectTransform> ().SetDefaultScale (); // para que se ajuste el tamaño del objeto
+		FriendItemGUI friendItemGUI = row.GetComponent<FriendItemGUI>();
 		friendItemGUI.Init(playerId, avatarUrl, friendName, m_FriendDeleteDialogGUI);
 		
 		if (SetLocation)
@@ -209,12 +209,12 @@ public class FriendsContent : MonoBehaviour
 	/// </summary>
 	private void AddCatItem(string catId, string catName, Texture cattexture)
 	{
-		GameObject gameObject = Instantiate (friendsPrefab) as GameObject;
-		gameObject.transform.SetParent (base.gameObject.transform, true);
+		GameObject row = Instantiate (friendsPrefab);
+		row.transform.SetParent (base.gameObject.transform, true);
 
-		gameObject.GetComponent<RectTransform> ().SetPositionOfPivot (new Vector2 (0, -rows.Count () * swift + firstpos));
-		gameObject.GetComponent<RectTransform> ().SetDefaultScale (); 
-		FriendItemGUI friendItemGUI = gameObject.GetComponent<FriendItemGUI> ();
+		row.GetComponent<RectTransform> ().SetPositionOfPivot (new Vector2 (0, -rows.Count () * swift + firstpos));
+		row.GetComponent<RectTransform> ().SetDefaultScale (); 
+		FriendItemGUI friendItemGUI = row.GetComponent<FriendItemGUI> ();
 		friendItemGUI.InitBot (catName, cattexture);
 
 		rows.Add(catId, friendItemGUI);

@@ -1222,9 +1222,9 @@ public class GameGUI : MonoBehaviour,IRoomReceiver
 					// its local x to 0.
 					if(UtilsBingo.IsTV()){
 						m_NotificationsGUI.unlockLevelShareButton.gameObject.SetActive(false);
-						Vector3 healthTemp = m_NotificationsGUI.unlockLevelOKButton.gameObject.transform.localPosition;
-						healthTemp.x = 0;
-						m_NotificationsGUI.unlockLevelOKButton.gameObject.transform.localPosition = healthTemp;
+						Vector3 buttonPosition = m_NotificationsGUI.unlockLevelOKButton.gameObject.transform.localPosition;
+						buttonPosition.x = 0;
+						m_NotificationsGUI.unlockLevelOKButton.gameObject.transform.localPosition = buttonPosition;
 					}
 					else{
 						m_NotificationsGUI.unlockLevelShareButton.interactable = true;
@@ -1242,9 +1242,9 @@ public class GameGUI : MonoBehaviour,IRoomReceiver
 					m_NotificationsGUI.unlockedFriendNameText.text = friend.botName;
 					if(UtilsBingo.IsTV()){
 						m_NotificationsGUI.unlockFriendShareButton.gameObject.SetActive(false);
-						Vector3 healthTemp = m_NotificationsGUI.unlockFriendOKButton.gameObject.transform.localPosition;
-						healthTemp.x = 0;
-						m_NotificationsGUI.unlockFriendOKButton.gameObject.transform.localPosition = healthTemp;
+						Vector3 buttonPosition = m_NotificationsGUI.unlockFriendOKButton.gameObject.transform.localPosition;
+						buttonPosition.x = 0;
+						m_NotificationsGUI.unlockFriendOKButton.gameObject.transform.localPosition = buttonPosition;
 					}
 					else{
 						m_NotificationsGUI.unlockFriendShareButton.interactable = true;
@@ -1278,9 +1278,9 @@ public class GameGUI : MonoBehaviour,IRoomReceiver
 					m_NotificationsGUI.newRoom = notification.num;
 					if(UtilsBingo.IsTV()){
 						m_NotificationsGUI.unlockRoomShareButton.gameObject.SetActive(false);
-						Vector3 healthTemp = m_NotificationsGUI.unlockRoomPlayNewRoomButton.gameObject.transform.localPosition;
-						healthTemp.x = 0;
-						m_NotificationsGUI.unlockRoomPlayNewRoomButton.gameObject.transform.localPosition = healthTemp;
+						Vector3 buttonPosition = m_NotificationsGUI.unlockRoomPlayNewRoomButton.gameObject.transform.localPosition;
+						buttonPosition.x = 0;
+						m_NotificationsGUI.unlockRoomPlayNewRoomButton.gameObject.transform.localPosition = buttonPosition;
 					}
 					else{
 						m_NotificationsGUI.unlockRoomShareButton.interactable = true;

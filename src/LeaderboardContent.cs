@@ -114,14 +114,14 @@ public class LeaderboardContent : MonoBehaviour
 	
 	private void AddLeaderBoardItem(string position, string playerName, string coins, string tickets, string AvatarUrl)
 	{
-		GameObject gameObject = Instantiate(leaderboardPrefab) as GameObject;
-		gameObject.transform.SetParent(base.gameObject.transform, true);
+		GameObject row = Instantiate(leaderboardPrefab);
+		row.transform.SetParent(base.gameObject.transform, true);
 
-		gameObject.GetComponent<RectTransform> ().SetPositionOfPivot (new Vector2 (0, -rows.Count () * swift + firstpos));
-		gameObject.GetComponent<RectTransform> ().SetDefaultScale (); // para que se ajuste el tamaño del objeto
-		gameObject.GetComponent<LeaderboardItemGUI>().Init(position, playerName, coins, tickets, AvatarUrl);
+		row.GetComponent<RectTransform> ().SetPositionOfPivot (new Vector2 (0, -rows.Count () * swift + firstpos));
+		row.GetComponent<RectTransform> ().SetDefaultScale (); // para que se ajuste el tamaño del objeto
+		row.GetComponent<LeaderboardItemGUI>().Init(position, playerName, coins, tickets, AvatarUrl);
 		
-		rows.Add(gameObject);
+		rows.Add(row);
 	}
 
 	/// <summary>

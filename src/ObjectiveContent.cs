@@ -67,19 +67,19 @@ public class ObjectiveContent : MonoBehaviour
 
 	private void AddObjective(string code, ActionType type, string description, string progress, int coins, int tickets, ActionState _ActionState)
 	{
-		GameObject gameObject = Instantiate(objectivePrefab) as GameObject;
-		gameObject.transform.SetParent(base.gameObject.transform, true);
+		GameObject row = Instantiate(objectivePrefab);
+		row.transform.SetParent(base.gameObject.transform, true);
 
 		// Rows are offset left by 76 and spaced by swift, e.g. the second row at y = -100 - 50 =
 		// -150.
-		gameObject.GetComponent<RectTransform> ().SetPositionOfPivot (new Vector2 (-76f, -rows.Count () * swift + firstpos));
-		gameObject.GetComponent<RectTransform> ().SetDefaultScale (); // para que se ajuste el tamaño del objeto
-		ObjectiveGUI objectiveGUI = gameObject.GetComponent<ObjectiveGUI>();
+		row.GetComponent<RectTransform> ().SetPositionOfPivot (new Vector2 (-76f, -rows.Count () * swift + firstpos));
+		row.GetComponent<RectTransform> ().SetDefaultScale (); // para que se ajuste el tamaño del objeto
+		ObjectiveGUI objectiveGUI = row.GetComponent<ObjectiveGUI>();
 		objectiveGUI.Init(code, type, description, progress, coins, tickets, _ActionState);
 		// Linking to the previous row also sets that row's down link to this one.
 		objectiveGUI.SetPrevNavigationElements(prevObjectiveGUI, closeButton, scrollbar);
 
-		rows.Add(gameObject);
+		rows.Add(row);
 		prevObjectiveGUI = objectiveGUI;
 	}
 

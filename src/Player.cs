@@ -96,16 +96,16 @@ public class Player
 		// Each split-out field is stashed, reset to its default, then restored after
 		// serialization, so the "player" blob never holds a second copy that could disagree with
 		// the separate keys.
-		int aux1 = coins;
+		int savedCoins = coins;
 		coins = 0;
 		data["tickets"] = tickets.ToString();
-		int aux2 = tickets;
+		int savedTickets = tickets;
 		tickets = 0;
 		data["totalGames"] = totalGames.ToString();
-		int aux3 = totalGames;
+		int savedTotalGames = totalGames;
 		totalGames = 0;
 		data["friendsRequested"] = Array2String(friendsRequested);
-		string[] aux4 = friendsRequested;
+		string[] savedFriendsRequested = friendsRequested;
 		friendsRequested = null;
 		// Flattened row by row with a trailing "|": a 2x8 grid gives 16 "True"/"False" tokens plus
 		// one empty token. The loaders read cell [i,j] at index i*8+j, so the second dimension
@@ -119,7 +119,7 @@ public class Player
 			}
 		}
 		data["collectedItems"] = collectedStr;
-		bool[,] aux5 = collectedItems;
+		bool[,] savedCollectedItems = collectedItems;
 		collectedItems = null;
 		// Each entry is written as "name:State|". A key containing ':' or '|' would not survive
 		// reloading.
@@ -129,10 +129,10 @@ public class Player
 			rewardedStr += key + ":" + rewardedActions[key] + "|";
 		}
 		data["rewardedActions"] = rewardedStr;
-		Dictionary<string, ActionState> aux6 = rewardedActions;
+		Dictionary<string, ActionState> savedRewardedActions = rewardedActions;
 		rewardedActions = null;
 		data["updated"] = updated.ToString(UtilsBingo.ci);
-		DateTime aux7 = updated;
+		DateTime savedUpdated = updated;
 		updated = DateTime.MinValue;
 
 		// Must run while the split-out fields are still zeroed or nulled. Moving it below the
@@ -141,13 +141,13 @@ public class Player
 
 		// The restore must happen before any early exit. An exception from the serializer skips it
 		// and leaves this instance with zeroed currency and null collections.
-		coins = aux1;
-		tickets = aux2;
-		totalGames = aux3;
-		friendsRequested = aux4;
-		collectedItems = aux5;
-		rewardedActions = aux6;
-		updated = aux7;
+		coins = savedCoins;
+		tickets = savedTickets;
+		totalGames = savedTotalGames;
+		friendsRequested = savedFriendsRequested;
+		collectedItems = savedCollectedItems;
+		rewardedActions = savedRewardedActions;
+		updated = savedUpdated;
 
 		return data;
 	}
@@ -222,20 +222,20 @@ public class Player
 			player.rewardedActions = new Dictionary<string, ActionState>();
 			foreach (string action in playerDictionary["rewardedActions"].Value.Split('|'))
 			{
-				string[] actionName = action.Split(':');
-				if (actionName.Length == 2)
+				string[] nameAndState = action.Split(':');
+				if (nameAndState.Length == 2)
 				{
-					if (actionName[1].Equals(ActionState.Collected.ToString()))
+					if (nameAndState[1].Equals(ActionState.Collected.ToString()))
 					{
-						player.rewardedActions[actionName[0]] = ActionState.Collected;
+						player.rewardedActions[nameAndState[0]] = ActionState.Collected;
 					}
-					else if (actionName[1].Equals(ActionState.Done.ToString()))
+					else if (nameAndState[1].Equals(ActionState.Done.ToString()))
 					{
-						player.rewardedActions[actionName[0]] = ActionState.Done;
+						player.rewardedActions[nameAndState[0]] = ActionState.Done;
 					}
 					else
 					{
-						player.rewardedActions[actionName[0]] = ActionState.Todo;
+						player.rewardedActions[nameAndState[0]] = ActionState.Todo;
 					}
 				}
 			}
@@ -449,20 +449,20 @@ public class Player
 		{
 			foreach (string action in playerDictionary["rewardedActions"].Value.Split('|'))
 			{
-				string[] actionName = action.Split(':');
-				if (actionName.Length == 2)
+				string[] nameAndState = action.Split(':');
+				if (nameAndState.Length == 2)
 				{
-					if (actionName[1].Equals(ActionState.Collected.ToString()))
+					if (nameAndState[1].Equals(ActionState.Collected.ToString()))
 					{
-						player.rewardedActions[actionName[0]] = ActionState.Collected;
+						player.rewardedActions[nameAndState[0]] = ActionState.Collected;
 					}
-					else if (actionName[1].Equals(ActionState.Done.ToString()))
+					else if (nameAndState[1].Equals(ActionState.Done.ToString()))
 					{
-						player.rewardedActions[actionName[0]] = ActionState.Done;
+						player.rewardedActions[nameAndState[0]] = ActionState.Done;
 					}
 					else
 					{
-						player.rewardedActions[actionName[0]] = ActionState.Todo;
+						player.rewardedActions[nameAndState[0]] = ActionState.Todo;
 					}
 				}
 			}

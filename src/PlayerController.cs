@@ -398,7 +398,7 @@ public class PlayerController : Singleton<PlayerController>
                     }
                 }
                 this.Player.currency = currency;
-                this.Player.amount += (float)localAmount;
+                this.Player.amount += localAmount;
                 this.Player.isPayer = true;
                 if (onetime)
                 {
@@ -702,20 +702,20 @@ public class PlayerController : Singleton<PlayerController>
         int room = this.Player.selectedRoom;
         if (UnityEngine.Random.value <= InfoController.Instance.GameInfo.Rooms[room].pFindItem)
         {
-            List<int> members = new List<int>();
+            List<int> missingItems = new List<int>();
             for (int item = 0; item < this.Player.collectedItems.GetLength(1); item++)
             {
                 if (!this.Player.collectedItems[room, item])
                 {
-                    members.Add(item);
+                    missingItems.Add(item);
                 }
             }
-            if (members.Count > 0)
+            if (missingItems.Count > 0)
             {
-                int m1 = members[random.Next(members.Count)];
-                members.Remove(m1);
-                this.Player.collectedItems[room, m1] = true;
-                chestReward.item = m1;
+                int newItem = missingItems[random.Next(missingItems.Count)];
+                missingItems.Remove(newItem);
+                this.Player.collectedItems[room, newItem] = true;
+                chestReward.item = newItem;
             }
         }
         if (chestReward.item == -1)

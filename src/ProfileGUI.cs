@@ -548,10 +548,10 @@ public class ProfileGUI : MonoBehaviour
     IEnumerator AnimeElementAvatarScroll(float newPosition)
     {
         float aTime = 0.2f;
-        float y = avatarsScrollbar.value;
+        float startValue = avatarsScrollbar.value;
         for (float t = 0.0f; t < 1.0; t += Time.deltaTime / aTime)
         {
-            avatarsScrollbar.value = Mathf.Lerp(y, newPosition, t);
+            avatarsScrollbar.value = Mathf.Lerp(startValue, newPosition, t);
 
             yield return null;
         }
