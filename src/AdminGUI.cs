@@ -53,7 +53,7 @@ public class AdminGUI : MonoBehaviour
     {
         // Both static flags must be true before the group selector is shown, and wait2loadXML is
         // cleared so it is shown once per load request.
-        if (wait2loadXML && wait2loadXML && gameInfoLoaded && economyInfoLoaded)
+        if (wait2loadXML && gameInfoLoaded && economyInfoLoaded)
         {
             wait2loadXML = false;
             ShowGroupSelector();

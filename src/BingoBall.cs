@@ -57,7 +57,7 @@ public class BingoBall : MonoBehaviour
 			for (int i=0; i<BgColours.Length; i++)
 			{
 				// 90-ball picks the colour by tens, e.g. 47 uses index 4 and 90 uses index 9.
-				BgColours [i].SetActive (((int)number/10) == i);
+				BgColours [i].SetActive ((number/10) == i);
 			}
 		}
 			

@@ -16,9 +16,9 @@ public abstract class BingoRoom<T> : Singleton<T>, IBingoRoom where T : MonoBeha
 	// The end shows the round over, the winners and then the result (5 s), which the player collects
 	// before the next game's cards are bought: buying starts a new game result.
 	private const float PAUSE_AFTER_END = 10f;
-	private const int BASE_JACKPOT_CARDS = 500;
+	protected const int BASE_JACKPOT_CARDS = 500;
 	// Ranking of a player whose cards are not counted yet.
-	private const int NO_RANKING = 99;
+	protected const int NO_RANKING = 99;
 
 	protected RoomBroadcaster roomBroadcaster;
 	protected RoomProperties roomProperties;

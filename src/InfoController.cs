@@ -453,8 +453,7 @@ public class InfoController : Singleton<InfoController>
 		}
 		for (int i = 0; i < this.EconomyInfo.ticketDeals.Length; i++)
         {
-			string prod = productId;
-			if (this.EconomyInfo.ticketDeals[i].productid.Equals(prod))
+			if (this.EconomyInfo.ticketDeals[i].productid.Equals(productId))
 			{
                 if (!oneTime)
                 {

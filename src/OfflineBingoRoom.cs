@@ -128,10 +128,10 @@ public abstract class OfflineBingoRoom<T> : BingoRoom<T> where T : MonoBehaviour
         {
             // The stored value is kept 500 below the in-game counter; a stored 300 loads as 800,
             // and a load of 1000 or more goes back to 500.
-            int _jackpot= PlayerPrefs.GetInt(JACKPOT + roomName)+500;
+            int _jackpot= PlayerPrefs.GetInt(JACKPOT + roomName)+BASE_JACKPOT_CARDS;
             if (_jackpot>=1000) { 
                 PlayerPrefs.SetInt(JACKPOT + roomName,500);
-                _jackpot=500;
+                _jackpot=BASE_JACKPOT_CARDS;
             }
             numCardsFromLastJackpot = _jackpot;
         }
@@ -139,14 +139,14 @@ public abstract class OfflineBingoRoom<T> : BingoRoom<T> where T : MonoBehaviour
         {
             // First visit: 0 is stored and the counter starts at 500, the same offset.
             PlayerPrefs.SetInt (JACKPOT + roomName, 0);
-            numCardsFromLastJackpot = 500;
+            numCardsFromLastJackpot = BASE_JACKPOT_CARDS;
         }
     }
 
     private void StoreNumCardsFromLastJackpot(string roomName)
     {
         // Saves the counter less 500, so it can be added back on the next load.
-        PlayerPrefs.SetInt (JACKPOT + roomName, numCardsFromLastJackpot-500);
+        PlayerPrefs.SetInt (JACKPOT + roomName, numCardsFromLastJackpot-BASE_JACKPOT_CARDS);
     }
 
 }

@@ -27,8 +27,7 @@ public class OfflineBingoRoom75 : OfflineBingoRoom<OfflineBingoRoom75>
             return cards;
         }
         // The factory may cap the count, so the array returned can be shorter than ncards.
-        Card[] res = Card75Factory.GenerateCardsNOrepitedNumbers(ncards);
-        return res;
+        return Card75Factory.GenerateCardsNOrepitedNumbers(ncards);
 
     }
 }

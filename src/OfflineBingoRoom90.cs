@@ -25,7 +25,6 @@ public class OfflineBingoRoom90 : OfflineBingoRoom<OfflineBingoRoom90> {
                 cards[i] = new Card90(IsTutorial);
             return cards;
         }
-        Card[] res = Card90Factory.GenerateCardsNOrepitedNumbers(ncards);
-        return res;
+        return Card90Factory.GenerateCardsNOrepitedNumbers(ncards);
     }
 }

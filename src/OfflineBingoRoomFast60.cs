@@ -26,7 +26,6 @@ public class OfflineBingoRoomFast60 : OfflineBingoRoom<OfflineBingoRoomFast60>
                 cards[i] = new CardFast60(IsTutorial);
             return cards;
         }
-        Card[] res = CardFast60Factory.GenerateCardsNOrepitedNumbers(ncards);
-        return res;
+        return CardFast60Factory.GenerateCardsNOrepitedNumbers(ncards);
     }
 }

@@ -55,9 +55,9 @@ public abstract class OnlineBingoRoom<T> : BingoRoom<T> where T : MonoBehaviour 
     /// <summary>
     ///  Permite comprar cartones y al comprarlos los envia a la sala photon
     /// </summary>
-    public override void BuyCards(string playerId, int ncards, bool canRepitNumbers) {
+    public override void BuyCards(string playerId, int ncards, bool noRepitNumbers) {
         // The tutorial flag comes from the local player even when a bot is the buyer.
-        Card[] _cards = NewCards(ncards, canRepitNumbers, Singleton<PlayerController>.Instance.Player.tutorial);
+        Card[] _cards = NewCards(ncards, noRepitNumbers, Singleton<PlayerController>.Instance.Player.tutorial);
 
         /// Marcamos si tiene casillas especiales
         for(int i = 0; i < _cards.Length; ++i)
@@ -308,9 +308,9 @@ public abstract class OnlineBingoRoom<T> : BingoRoom<T> where T : MonoBehaviour 
         
         Card[] cards = GetCards(playerId);
         bool newranking = false;
-        // 99 is a starting value above any real ranking; it is sent only if some card scored
-        // lower.
-        int ranking = 99;
+        // NO_RANKING is a starting value above any real ranking; it is sent only if some card
+        // scored lower.
+        int ranking = NO_RANKING;
 
         // Throws if the player has no cards in the current game, because GetCards then returns
         // null.
@@ -379,9 +379,8 @@ public class OnlineBingoRoom75 : OnlineBingoRoom<OnlineBingoRoom75>
 
         Card[] _cards;
 
-        // The parameter is named noRepitNumbers here but receives BuyCards' canRepitNumbers. When
-        // true, the factory builds the whole set together; when false, each card is built on its
-        // own.
+        // When noRepitNumbers is true, the factory builds the whole set together; when false, each
+        // card is built on its own.
         if(!noRepitNumbers)
         {
             _cards = new Card[ncards];
@@ -391,8 +390,7 @@ public class OnlineBingoRoom75 : OnlineBingoRoom<OnlineBingoRoom75>
         }
         else
         {
-            Card[] _cardsNR = Card75Factory.GenerateCardsNOrepitedNumbers(ncards);
-            return _cardsNR;
+            return Card75Factory.GenerateCardsNOrepitedNumbers(ncards);
         }
     }
 }
@@ -423,8 +421,7 @@ public class OnlineBingoRoom90 : OnlineBingoRoom<OnlineBingoRoom90>
         }
         else
         {
-            Card[] _cardsNR = Card90Factory.GenerateCardsNOrepitedNumbers(ncards);
-            return _cardsNR;
+            return Card90Factory.GenerateCardsNOrepitedNumbers(ncards);
         }
     }
 }
@@ -455,8 +452,7 @@ public class OnlineBingoRoomFast60 : OnlineBingoRoom<OnlineBingoRoomFast60>
         }
         else
         {
-            Card[] _cardsNR = CardFast60Factory.GenerateCardsNOrepitedNumbers(ncards);
-            return _cardsNR;
+            return CardFast60Factory.GenerateCardsNOrepitedNumbers(ncards);
         }
     }
 }

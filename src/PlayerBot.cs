@@ -101,7 +101,7 @@ public class PlayerBot : MonoBehaviour, IRoomReceiver {
     /// </summary>
     void BuyCards() {
         // From mincards to maxcards: the int overload of Random.Range excludes its upper bound.
-        // The last argument, true, is passed on as canRepitNumbers.
+        // The last argument, true, is passed on as noRepitNumbers.
         room.BuyCards(botId, Random.Range(botProperties.mincards, botProperties.maxcards + 1), true);
     }
 

@@ -37,8 +37,7 @@ public class RoomController : Singleton<RoomController>
 
         actualRoomProperties = _actualRoomProperties;
 
-        bool online = false;
-        online = (actualRoomProperties.online && PlayerController.online);
+        bool online = actualRoomProperties.online && PlayerController.online;
 
         // Rookie force offline if there arent online bots
         if (Singleton<PlayerController>.Instance.Player.tutorial && !PlayerController.IAmAnAdmin)

@@ -138,8 +138,7 @@ public class ScrollRoom : MonoBehaviour
 		// name below is never applied.
 		if (BingoSkin.LuaBingo.Equals(BingoSkin.ZodiacBingo))
 		{
-			string roomName = LocalizationManager.GetTermTranslation("roomname."+_room);
-			roomNameText.text = roomName;
+			roomNameText.text = LocalizationManager.GetTermTranslation("roomname."+_room);
 
 		}
 	}

@@ -121,7 +121,7 @@ public class SoundController : MonoBehaviour
                         pAudioSources[ i ].clip = pAudioClip;
                         pAudioSources[ i ].ignoreListenerVolume = true;
                         pAudioSources[ i ].playOnAwake = false;
-                        pAudioSources[ i ].volume = m_MusicVolume * 0.5f;
+                        pAudioSources[ i ].volume = m_MusicVolume * CORRECTOR_MUSIC_VOLUME;
                         pAudioSources[ i ].Play();
                         foundPlaying = true;
                     }
@@ -139,7 +139,7 @@ public class SoundController : MonoBehaviour
                             pAudioSources[ i ].clip = pAudioClip;
                             pAudioSources[ i ].ignoreListenerVolume = true;
                             pAudioSources[ i ].playOnAwake = false;
-                            pAudioSources[ i ].volume = m_MusicVolume * 0.5f;
+                            pAudioSources[ i ].volume = m_MusicVolume * CORRECTOR_MUSIC_VOLUME;
                             pAudioSources[ i ].Play();
                             foundPlaying = true;
                             break;
@@ -157,7 +157,7 @@ public class SoundController : MonoBehaviour
                 audioSource.clip = pAudioClip;
                 audioSource.ignoreListenerVolume = true;
                 audioSource.playOnAwake = false;
-                audioSource.volume = m_MusicVolume * 0.5f;
+                audioSource.volume = m_MusicVolume * CORRECTOR_MUSIC_VOLUME;
                 audioSource.Play();
             }
         }
@@ -220,7 +220,7 @@ public class SoundController : MonoBehaviour
             {
                 for( int i = 0; i < pAudioSources.Length; i++ )
                 {
-                    pAudioSources[ i ].volume = m_MusicVolume * 0.5f;
+                    pAudioSources[ i ].volume = m_MusicVolume * CORRECTOR_MUSIC_VOLUME;
                 }
             }
         }
